@@ -1,0 +1,303 @@
+using System;
+using System.Collections;
+using Config;
+using DG.Tweening;
+using GameFramework;
+using GameFramework.Event;
+using GameFramework.Resource;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityGameFramework.Runtime;
+
+namespace SynoMex
+{
+    /// <summary>
+    /// The scene-selection form. It creates one SwitchSceneItem per scene row and handles their
+    /// SceneItemEvents for rewards, unlocks and scene switching.
+    /// </summary>
+    public class SwtichSceneForm : StatusFormBase
+    {
+
+        [SerializeField]
+        private ScrollRect ScrollView;
+
+
+
+        private ArrayList Items;
+
+
+        private int itemLoaded;
+
+        protected override  void OnInit(object userData)
+        {
+            base.OnInit(userData);
+        }
+
+        protected override  void OnOpen(object userData)
+        {
+            base.OnOpen(userData);
+
+            itemLoaded = 0;
+            Items = new ArrayList(10);
+            GameEntry.Event.Subscribe(SceneItemEvent.EventId, OnItemEvent);
+            var items = GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows();
+            foreach (var item in items)
+            {
+                
+                // Each row loads asynchronously, so rows may be added in completion order rather
+                // than table order. Closing before a load completes leaves that row outside Items
+                // and undestroyed.
+                GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Button_Scene"),new LoadAssetCallbacks(
+                    (assetName, asset, duration, userData) =>
+                    {
+                        GameObject go = (GameObject)Instantiate(asset as GameObject,ScrollView.content);
+                        var switchScene = go.GetComponent<SwitchSceneItem>();
+                        // SetData runs right after Instantiate, but Start runs later, so the
+                        // unlock buttons get their listeners only after the data is bound.
+                        switchScene.SetData(item.Id);
+                        Items.Add(go);
+                        
+                        
+
+
+                    }));
+            }
+    
+            
+            
+
+            
+
+            
+
+
+
+
+
+
+     
+
+        
+            var eventArg = ReferencePool.Acquire<CommonEvent>();
+            eventArg.EventType =CommonEventType.SwitchFormShown;
+            GameEntry.Event.Fire(this, eventArg);  
+            
+            
+            var eventOpen = ReferencePool.Acquire<SendToGuideSystemEvent>();
+            eventOpen.Type =GuideEventType.MapFormOpen;
+            GameEntry.Event.Fire(this, eventOpen);
+            
+
+        }
+
+        protected override  void OnPause()
+        {
+            base.OnPause();
+
+        }
+
+        protected override  void OnResume()
+        {
+            base.OnResume();
+
+
+
+
+
+        }
+    
+
+        protected override  void OnUpdate(float elapseSeconds, float realElapseSeconds)
+        {
+            base.OnUpdate(elapseSeconds, realElapseSeconds);
+        
+        
+
+      
+
+        }
+
+        private void OnItemEvent(object sender, GameEventArgs e)
+        {
+    
+            // Subscribing by EventId means this form handles SceneItemEvents from any sender.
+            var ne = ( SceneItemEvent)e;
+
+
+            ObjectPair objType = null;
+            if (ne.EventData is ObjectPair)
+            {
+                objType = (ObjectPair) ne.EventData;
+            }
+
+            var  sdkManager = Global.SDKManager.GetComponent<HBSDKManager>();
+            switch (ne.EventType)
+            {
+                case SceneItemEvent.SceneItemEventType.GetReward:
+                {
+
+               
+         
+             
+                    // GetReward always carries an ObjectPair of the scene id and its DRTreasure
+                    // row. A null row from a missing table entry throws at the TreasureType read.
+                    var sceneId =  (int) objType.First;
+                    var reward = (DRTreasure) objType.Second;
+                
+                    // The claim is persisted before the diamonds are granted.
+                    GameEntry.PersistentData.SetBoxReward((int)reward.TreasureType, sceneId);
+
+                    var eventArg = ReferencePool.Acquire<CommonEvent>();
+                    eventArg.EventType = CommonEventType.GotTreasureReward;
+                    GameEntry.Event.Fire(this, eventArg);
+                     
+                    if (reward.RewardType == RewardType.Diamond)
+                    {
+                        PlaySound(1);
+                        GameEntry.UI.OpenUIForm(UIFormId.TipMessageForm,new ObjectPair(false,reward.RewardValue));
+                     
+                     
+                     
+                        SetDiamondEffectPosition(((GameObject)sender).transform, DiamondText.gameObject.GetComponentInChildren<Image>().rectTransform);
+
+                        AddDiamond(reward.RewardValue);
+                     
+
+                     
+                        UpdateDiamondText();
+                
+                     
+                    }
+                    
+                    sdkManager.TreasureReward.sceneId = sceneId;
+                    sdkManager.TreasureReward.treasureType = (int)reward.TreasureType;
+                    sdkManager.TreasureReward.playerlevel = GameEntry.PersistentData.GetPlayerLevel();
+                    sdkManager.SendEvent(SDKStatisticsEventType.TreasureReward);
+                    
+
+                    
+                    
+                }
+                    break;
+                case SceneItemEvent.SceneItemEventType.UnlockByAd:
+                {
+                    PlaySound(7);
+                    GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
+                    
+                    sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
+                    sdkManager.SceneUnlock.scene = (int)objType.First;
+                    sdkManager.SceneUnlock.method = "AD";
+                    sdkManager.SendEvent(SDKStatisticsEventType.SceneUnlock);
+                    
+                }
+                    break;
+                case SceneItemEvent.SceneItemEventType.UnlockByCoins:
+                {
+                    PlaySound(7); 
+                    GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
+                    // The coin price is a BigInteger and is deducted as a negative amount.
+                    AddCoins(-(BigInteger)objType.Second,false);
+                    
+                    sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
+                    sdkManager.SceneUnlock.scene = (int)objType.First;
+                    sdkManager.SceneUnlock.method = "coins";
+                    sdkManager.SendEvent(SDKStatisticsEventType.SceneUnlock);
+                }
+                    break;
+                
+                case SceneItemEvent.SceneItemEventType.UnlockByDiamond:
+                {
+                    PlaySound(7);
+                    GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
+                    // Diamonds are subtracted here; the item has only checked that the balance is
+                    // sufficient.
+                    AddDiamond(-((int)objType.Second));
+                    
+                    sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
+                    sdkManager.SceneUnlock.scene = (int)objType.First;
+                    sdkManager.SceneUnlock.method = "diamonds";
+                    sdkManager.SendEvent(SDKStatisticsEventType.SceneUnlock);
+                    
+                }
+                    break;
+
+
+                case SceneItemEvent.SceneItemEventType.SwitchScene:
+                {
+
+                    // SwitchScene carries a bare int, not an ObjectPair, so objType is null in
+                    // this case.
+                    int id = (int) ne.EventData;
+
+                    // Picking the current scene only closes the form, and no switch event is
+                    // raised.
+                    if (id == GameEntry.PersistentData.GetCurrentLevel())
+                    {
+                        Close();
+                    }
+                    else
+                    {
+                        var eventArg = ReferencePool.Acquire<CommonEvent>();
+                        eventArg.EventType =CommonEventType.SwitchScene;
+
+                        eventArg.ExtraData = ne.EventData;
+                        GameEntry.Event.Fire(this, eventArg);   
+                        Close();
+                    }
+
+
+               
+
+                }
+                    break;
+                default:
+                    break;
+            }
+        
+        
+        
+        
+        
+        
+        
+        
+        
+        
+        
+        
+        }
+        
+        
+        protected override  void OnClose(object userData)
+        {
+            base.OnClose(userData);
+            
+            
+            // Unsubscribing before the rows are destroyed keeps late events from reaching a closed
+            // form.
+            GameEntry.Event.Unsubscribe(SceneItemEvent.EventId, OnItemEvent);
+            
+       
+            
+            
+            
+            // Only rows whose asset load had completed are in Items.
+            foreach (var value in Items)
+            {
+
+                Destroy((GameObject) value);
+            }
+            
+        }
+        
+        
+        protected override void AndroidBackButtonClicked()
+        {
+            base.AndroidBackButtonClicked();
+            
+            Close();
+
+
+        }
+    }
+}
