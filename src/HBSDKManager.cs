@@ -452,7 +452,7 @@ namespace SynoMex
         public void SendEvent(SDKStatisticsEventType type)
         {
             AndroidJavaObject jo = GetJavaObject();
-            Pair<string, string> param = null;
+            Pair<string, string> param = default;
             switch (type)
             {
                 case SDKStatisticsEventType.WorkComplete:

@@ -1,4 +1,3 @@
-using CAF;
 using DG.Tweening;
 using GameFramework;
 using GameFramework.Event;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Config;
 using DG.Tweening;
 using GameFramework;
 using GameFramework.Event;
