@@ -33,7 +33,7 @@ namespace SynoMex.Player
             Start(saveFolder);
             string line;
             while ((line = input.ReadLine()) != null && Run(line.Trim(), output)) { }
-            Host.Quit();
+            if (line == null) Host.Quit();
         }
 
         /// <summary>The scene: camera, UI root, the framework object with its components and the game's entry.</summary>
@@ -77,7 +77,7 @@ namespace SynoMex.Player
             for (int i = (int)Math.Round(seconds / FrameTime); i > 0; i--) Host.Step(FrameTime);
         }
 
-        /// <summary>Runs one command; false when it is quit.</summary>
+        /// <summary>Runs one command; false when it is quit, which saves.</summary>
         public static bool Run(string line, TextWriter output)
         {
             string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -107,6 +107,7 @@ namespace SynoMex.Player
                     PrintScreen(output);
                     break;
                 case "quit":
+                    Host.Quit();
                     return false;
                 default:
                     output.WriteLine("unknown command: " + line);

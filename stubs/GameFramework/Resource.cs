@@ -89,7 +89,7 @@ namespace UnityGameFramework.Runtime
             {
                 case ".prefab": asset = PrefabLoader.Load(assetName); break;
                 case ".png": case ".jpg": case ".jpeg": case ".tga": case ".psd":
-                    asset = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f)); break;
+                    asset = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f)); break;
                 case ".mp3": case ".wav": case ".ogg":
                     asset = AudioClip.Create(name, 1, 1, 44100, false); break;
                 case ".mat": asset = new Material(Shader.Find("Standard")); break;

@@ -79,8 +79,11 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        /// <summary>The object itself is searched even when inactive; its children only while active unless asked.</summary>
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
+            var own = GetComponent(type);
+            if (own != null) return own;
             foreach (var go in Tree(includeInactive)) { var c = go.GetComponent(type); if (c != null) return c; }
             return null;
         }

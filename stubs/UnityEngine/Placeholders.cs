@@ -74,7 +74,7 @@ namespace UnityEngine
 
     public partial class Renderer : Behaviour
     {
-        Material[] m_Materials = new Material[0];
+        Material[] m_Materials = { new Material { name = "Default" } };
         public Material material
         {
             get { if (m_Materials.Length == 0) m_Materials = new[] { new Material { name = "Default" } }; return m_Materials[0]; }
