@@ -8,5 +8,6 @@ namespace SynoMex
         FreeDiamond,
         GameFormRightAd,
         UnlockScene,
+        AdEarning,
     }
 }

@@ -106,6 +106,8 @@ namespace SynoMex
         {
             s_Instance = this;
             InitComponents();
+            // The saved mutes and language, so the dictionary below is the chosen language's.
+            SettingForm.ApplySavedSettings();
             LoadDataTables();
             Localization.LoadDictionary(DictionaryName);
         }
