@@ -55,6 +55,7 @@ namespace SynoMex
 
         [SerializeField] private Button SwitchSceneButton = null;
         [SerializeField] private Button ShopButton = null;
+        [SerializeField] private Button BossButton = null;
 
         [SerializeField] Image ImgLobbyManager = null;
         [SerializeField] Image ImgDutyManager = null;
@@ -329,6 +330,14 @@ namespace SynoMex
             {
                 SoundExtension.PlaySound(GameEntry.Sound, 5);
                 UIExtension.OpenUIForm(GameEntry.UI, UIFormId.ShopForm);
+            });
+
+            BossButton.gameObject.SetActive(DRChallenge.CurrentChallenge() != null || DRChallenge.NextAvailableChallenge() != null);
+            BossButton.onClick.RemoveAllListeners();
+            BossButton.onClick.AddListener(() =>
+            {
+                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                UIExtension.OpenUIForm(GameEntry.UI, UIFormId.BossForm, 1);
             });
 
             

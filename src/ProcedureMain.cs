@@ -332,6 +332,33 @@ public class ProcedureMain : ProcedureBase {
                 }
                 break;
             }
+            case CommonEventType.StartChallenge:
+                Global.ChallengeCommonUserCnt = 0;
+                ReplaceBackground(true);
+                break;
+            case CommonEventType.ChallengeFinished:
+                mBackground.EndChallenge();
+                UIExtension.OpenUIForm(GameEntry.UI, UIFormId.BossForm, 2);
+                break;
+            case CommonEventType.ChallengeClaimed: {
+                DRChallenge challenge = DRChallenge.CurrentChallenge();
+                foreach (var reward in challenge.GetRewards()) {
+                    if (reward.First == RewardType.Coin) {
+                        GameEntry.PersistentData.SetCoinCount(GameEntry.PersistentData.GetCoinCount() + reward.Second);
+                    }else {
+                        GameEntry.PersistentData.SetDiamondCount(GameEntry.PersistentData.GetDiamondCount() + int.Parse(reward.Second.ToString()));
+                    }
+                }
+                GameEntry.PersistentData.SetPrevBossId(challenge.Id, challenge.SceneId);
+                GetGameForm().UpdateScoreAndCoins();
+                GetGameForm().UpdateDiamondText();
+                ReplaceBackground(false);
+                break;
+            }
+            case CommonEventType.ChallengeOver:
+                ReplaceBackground(false);
+                UIExtension.OpenUIForm(GameEntry.UI, UIFormId.BossForm, 3);
+                break;
             case CommonEventType.ManualSpeedUp: {
                 if (!GuideInstance.Instance.HasPassGuide(GuideStepEnum.ClickSpeedUp)) {
                     GuideInstance.Instance.PassGuide(GuideStepEnum.ClickSpeedUp);
@@ -453,6 +480,12 @@ public class ProcedureMain : ProcedureBase {
         if (serialId.HasValue) {
             uiGameId = serialId.Value;
         }
+    }
+
+    private void ReplaceBackground(bool startChallenge) {
+        Global.InChallenge = startChallenge;
+        GameEntry.Entity.HideEntity(mBackground.Id);
+        ShowBackground(startChallenge);
     }
 
     private void ShowBackground(bool startChallenge=false) {

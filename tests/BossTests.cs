@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace SynoMex.Tests
+{
+    public class BossTests
+    {
+        static Dictionary<string, object> Stall(int prevBoss, string bossTime, int drink104Level) => new Dictionary<string, object>
+        {
+            ["Player_Level"] = 5, ["WorkStationStatus_DrinkId102"] = 1, ["WorkStationStatus_DrinkId103"] = 1,
+            ["WorkStationStatus_DrinkId104"] = 1, ["Drink104_Level"] = drink104Level, ["Scene_1_Boss"] = prevBoss,
+            ["BossTime"] = bossTime, ["DiamondCount"] = 30,
+        };
+
+        [Fact]
+        public void ABossIsBeatenAndClaimedTheCooldownRefusesTheNextAndTimeRunsOutOnTheOne()
+        {
+            using (var game = new Game(save: Stall(11, "2020-01-01 00:00:00", 10)))
+            {
+                game.Play("wait 2\nclick Image_Button_Boss\nwait 1\nclick Button_BossStart\nwait 15");
+                Assert.Contains("Boss x1", game.Screen("entities Customer"));
+                Assert.Contains("button Button_BossClaim", game.Play("screen"));
+                game.Play("click Button_BossClaim\nwait 2");
+                Assert.DoesNotContain("Boss", game.Screen("entities Customer"));
+                Assert.Equal(35, game.Stat("diamonds"));
+                string refused = game.Play("click Image_Button_Boss\nwait 1\nclick Button_BossStart\nscreen");
+                Assert.Contains("no active button Button_BossStart", refused);
+                Assert.Contains("text Text_CD: 04:5", refused);
+                var save = game.Save();
+                Assert.Equal("12", save["Scene_1_Boss"]);
+                Assert.NotEqual("2020-01-01 00:00:00", save["BossTime"]);
+            }
+            using (var game = new Game(save: Stall(12, "2020-01-01 00:00:00", 1)))
+            {
+                game.Play("wait 2\nclick Image_Button_Boss\nwait 1\nclick Button_BossStart\nwait 65");
+                Assert.Contains("text Text_Lose", game.Play("screen"));
+                Assert.DoesNotContain("Boss", game.Screen("entities Customer"));
+                Assert.Contains("button Button_BossStart", game.Play("screen"));
+                Assert.Equal("12", game.Save()["Scene_1_Boss"]);
+            }
+        }
+
+        [Theory]
+        [InlineData(0, 11, 0)]
+        [InlineData(11, 12, 1)]
+        [InlineData(12, 13, 2)]
+        [InlineData(13, 0, 0)]
+        public void TheCurrentChallengeIsTheOneAfterTheSavedBoss(int prevBoss, int current, int index)
+        {
+            Game.StartHere();
+            Player.Program.Wait(1);
+            GameEntry.PersistentData.SetPrevBossId(prevBoss);
+            DRChallenge challenge = DRChallenge.CurrentChallenge();
+            Assert.Equal(current, challenge?.Id ?? 0);
+            if (challenge != null)
+            {
+                Assert.Equal(index, challenge.CurrentChallengeIndex(out int total));
+                Assert.Equal(3, total);
+            }
+        }
+
+        [Theory]
+        [InlineData(12, 0, 13)]
+        [InlineData(13, 0, 21)]
+        [InlineData(13, 22, 23)]
+        [InlineData(13, 23, 0)]
+        public void TheNextAvailableChallengeWalksTheScenes(int scene1Boss, int scene2Boss, int next)
+        {
+            Game.StartHere();
+            Player.Program.Wait(1);
+            GameEntry.PersistentData.SetPrevBossId(scene1Boss, 1);
+            GameEntry.PersistentData.SetPrevBossId(scene2Boss, 2);
+            Assert.Equal(next, DRChallenge.NextAvailableChallenge()?.Id ?? 0);
+        }
+
+        [Theory]
+        [InlineData(11, "Coin 300")]
+        [InlineData(12, "Coin 800;Diamond 5")]
+        public void RewardsAreReadAsTypeAndAmountPairs(int id, string rewards)
+        {
+            Game.StartHere();
+            Player.Program.Wait(1);
+            var row = GameEntry.DataTable.GetDataTable<DRChallenge>().GetDataRow(id);
+            Assert.Equal(rewards, string.Join(";", row.GetRewards().Select(r => r.First + " " + r.Second)));
+        }
+    }
+}
