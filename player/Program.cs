@@ -124,7 +124,7 @@ namespace SynoMex.Player
         /// <summary>Presses the first active Button whose object has this name or whose path ends with it.</summary>
         static void Click(string name, TextWriter output)
         {
-            Button button = Buttons().FirstOrDefault(b => b.name == name || PathOf(b.transform).EndsWith("/" + name));
+            Button button = Buttons().Where(b => b.name == name.Split('#')[0] || PathOf(b.transform).EndsWith("/" + name.Split('#')[0])).ElementAtOrDefault(name.Contains('#') ? int.Parse(name.Split('#')[1]) - 1 : 0);
             if (button == null)
                 output.WriteLine("no active button " + name);
             else if (!button.interactable)

@@ -373,9 +373,9 @@ public class ProcedureMain : ProcedureBase {
             .GetDataRows(p => p.Id!=1);
         var unlcokedLevels = GameEntry.PersistentData.GetUnlockLevels();
         var playerLevel = GameEntry.PersistentData.GetPlayerLevel();
-        // When the counts match, every candidate is treated as unlocked and the list comes back
-        // empty.
-        if (allLevels.Length == unlcokedLevels.Length) {
+        // When every candidate is unlocked (the unlocked list also holds scene 1), the list comes
+        // back empty.
+        if (allLevels.Length + 1 == unlcokedLevels.Length) {
             return res;
         }
         //检查是否可以观看视频解锁
@@ -396,7 +396,7 @@ public class ProcedureMain : ProcedureBase {
             .GetDataRows(p => p.Id!=1);
         var unlcokedLevels = GameEntry.PersistentData.GetUnlockLevels();
         var playerLevel = GameEntry.PersistentData.GetPlayerLevel();
-        if (allLevels.Length == unlcokedLevels.Length) {
+        if (allLevels.Length + 1 == unlcokedLevels.Length) {
             return res;
         }
         //检查是否钻石达到解锁要求
