@@ -149,6 +149,11 @@ namespace SynoMex.Player
             foreach (var group in GameEntry.Entity.GetAllLoadedEntities().GroupBy(e => e.EntityGroup.Name))
                 output.WriteLine("entities " + group.Key + ": " + string.Join(", ",
                     group.GroupBy(e => e.Logic.GetType().Name).Select(g => g.Key + " x" + g.Count())));
+            foreach (WorkStation station in s_Framework.GetComponentsInChildren<WorkStation>())
+                output.WriteLine("station " + station.name + ": " + string.Join("; ",
+                    station.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.name + " " + t.text)
+                    .Concat(station.GetComponentsInChildren<Image>().Where(i => i.sprite != null).Select(i => i.name + " " + i.sprite.name))
+                    .Concat(station.GetComponentsInChildren<Button>().Select(b => "button " + b.name + (b.interactable ? "" : " (not interactable)")))));
             PersistentDataComponent data = GameEntry.PersistentData;
             output.WriteLine("coins " + data.GetCoinCount() + ", diamonds " + data.GetDiamondCount() + ", level " + data.GetPlayerLevel() + ", score " + data.GetScore());
         }
