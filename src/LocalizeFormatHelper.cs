@@ -8,12 +8,12 @@ namespace SynoMex
     public class LocalizeFormatHelper
     {
         /// <summary>
-        /// The dictionary text for the key, as the localization component gives it (its own marker
-        /// text for a key it does not hold).
+        /// The dictionary text for the key; a text the dictionary does not hold as a key (a tip
+        /// already formatted, a message from the store) is given back as it is.
         /// </summary>
         public static string GetLocalizedString(string key)
         {
-            return GameEntry.Localization.GetString(key);
+            return GameEntry.Localization.HasRawString(key) ? GameEntry.Localization.GetString(key) : key;
         }
 
         /// <summary>

@@ -324,8 +324,6 @@ namespace SynoMex
 				cdTime = int.Parse(data.Value) * 60 * 60;
 			}
 
-			cdTime = 10;
-
 			freeDiamondTime = GameEntry.PersistentData.GetFreeDiamondTime();
 			if (freeDiamondTime != System.DateTime.MinValue)
 			{
@@ -1611,7 +1609,7 @@ namespace SynoMex
 				{
 					FreeDiamondPanel.gameObject.SetActive(true);
 					CDPanel.SetActive(false);
-					FreeDiamondButton.interactable = true;
+					UpdateFreeDiamondPanel();
 				}
 				else
 				{

@@ -71,7 +71,7 @@ namespace SynoMex.Tests
 
         /// <summary>Sets a static field of the game's own copy of a type (a test's own call, e.g. the billing switch).</summary>
         public void SetStatic(string type, string name, object value) =>
-            m_Context.Assemblies.Select(a => a.GetType(type)).First(t => t != null).GetField(name).SetValue(null, value);
+            Own.Select(n => m_Context.LoadFromAssemblyName(new AssemblyName(n)).GetType(type)).First(t => t != null).GetField(name).SetValue(null, value);
 
         /// <summary>Starts the game in the tests' own load context, for rules read through the game's types.</summary>
         public static void StartHere() =>
