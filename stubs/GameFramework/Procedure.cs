@@ -148,7 +148,7 @@ namespace UnityGameFramework.Runtime
 
         private static Type FindType(string typeName)
         {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var assembly in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(ProcedureComponent).Assembly).Assemblies)
             {
                 Type type = assembly.GetType(typeName);
                 if (type != null) return type;
