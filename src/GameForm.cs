@@ -990,6 +990,7 @@ namespace SynoMex
             UpdateSpeedButton();
             UpdateCustomerButton();
             UpdateLockLevelText();
+            UpdateLevelText();
         }
 
         private void UpdateLevelText()
@@ -1000,21 +1001,21 @@ namespace SynoMex
         }
 
         /// <summary>
-        /// Lock labels are refreshed only below level 2. They are set to "Lv 2" here, while
-        /// GuideRefreshUI sets them to "Lv 1".
+        /// Lock labels are refreshed only below level 1, with the level that unlocks the panels,
+        /// as GuideRefreshUI sets them.
         /// </summary>
         private void UpdateLockLevelText()
         {
             int level = GameEntry.PersistentData.GetPlayerLevel();
-            if (level >= 2)
+            if (level >= 1)
                 return;
             Text text1 = PriceButtonCont.transform.parent.Find("Close_Image/Image_lock/Text").GetComponent<Text>();
             Text text2 = SpeedButtonCont.transform.parent.Find("Close_Image/Image_lock/Text").GetComponent<Text>();
             Text text3 = CustomerButtonCont.transform.parent.Find("Close_Image/Image_lock/Text").GetComponent<Text>();
             string originalStr = LocalizeFormatHelper.GetLocalizedString("Level_LV");
-            text1.text = LocalizeFormatHelper.FormatValue(originalStr, 2);
-            text2.text = LocalizeFormatHelper.FormatValue(originalStr, 2);
-            text3.text = LocalizeFormatHelper.FormatValue(originalStr, 2);
+            text1.text = LocalizeFormatHelper.FormatValue(originalStr, 1);
+            text2.text = LocalizeFormatHelper.FormatValue(originalStr, 1);
+            text3.text = LocalizeFormatHelper.FormatValue(originalStr, 1);
         }
 
         /// <summary>
