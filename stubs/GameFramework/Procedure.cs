@@ -151,7 +151,7 @@ namespace UnityGameFramework.Runtime
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type type = assembly.GetType(typeName);
-                if (type != null) return type;
+                if (type != null && typeof(ProcedureBase).IsAssignableFrom(type)) return type;
             }
             return null;
         }
