@@ -85,6 +85,7 @@ namespace SynoMex
             Material = null;
             IsReady = false;
             IsVip = false;
+            SpeedFac = 1;
 
             int currentLevel = GameEntry.PersistentData.GetCurrentLevel();
             

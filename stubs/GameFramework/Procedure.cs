@@ -148,10 +148,10 @@ namespace UnityGameFramework.Runtime
 
         private static Type FindType(string typeName)
         {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var assembly in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(ProcedureComponent).Assembly).Assemblies)
             {
                 Type type = assembly.GetType(typeName);
-                if (type != null) return type;
+                if (type != null && typeof(ProcedureBase).IsAssignableFrom(type)) return type;
             }
             return null;
         }

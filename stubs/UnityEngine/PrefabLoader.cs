@@ -99,7 +99,7 @@ namespace UnityEngine
             string key = baseType.FullName + ":" + name;
             if (s_Types.TryGetValue(key, out var found)) return found;
             var matches = new List<Type>();
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies)
             {
                 Type[] types;
                 try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
