@@ -96,6 +96,8 @@ namespace SynoMex.Tests
         {
             Game.StartHere();
             Player.Program.Wait(1);
+            // The pay factors are statics that an earlier game in this process may have raised.
+            BurgerUtility.LobbyFactor = BurgerUtility.AdEarning = 1;
             GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "GoldenDrink").ParseDataRow("\t28\tGoldenDrink\t" + goldenDrink);
             GameEntry.PersistentData.SetPlayerLevel(level);
             GameEntry.PersistentData.SetCoinCount((BigInteger)1000);
