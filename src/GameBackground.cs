@@ -812,6 +812,7 @@ namespace SynoMex
             if (backgroundEvent.EventType == BackEventType.WorkStationReady)
             {
                 m_WorkStations.Add((WorkStation)sender);
+                UpdateVipBurgerCnt();
             }
             else if (backgroundEvent.EventType == BackEventType.LineConveyorReady)
             {

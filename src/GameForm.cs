@@ -310,6 +310,7 @@ namespace SynoMex
             {
                 SoundExtension.PlaySound(GameEntry.Sound, 5);
                 this.RightAdCont.gameObject.SetActive(false);
+                rightAdTicking = false;
                 adTimeCnt = 0;
                 adTime = 0;
                 HBSDKManager sdkm = Global.SDKManager.GetComponent<HBSDKManager>();

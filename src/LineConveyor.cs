@@ -115,8 +115,7 @@ namespace SynoMex
         void ShowBottles()
         {
             var sr = GetComponent<SpriteRenderer>();
-            // In VIP mode vipSp is used, and it is always 1 here, not VipSpeed.
-            var speed = VipSpeed > 1 ? vipSp : Speed;
+            var speed = VipSpeed > 1 ? VipSpeed : Speed;
             if (preMoving == true)
             {
                 speed = speed * _preloadingSpeedFactor;
