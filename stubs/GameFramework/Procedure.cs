@@ -148,7 +148,8 @@ namespace UnityGameFramework.Runtime
 
         private static Type FindType(string typeName)
         {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            // Only the game's own load context: a test may hold other copies of the game's assemblies.
+            foreach (var assembly in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(ProcedureComponent).Assembly).Assemblies)
             {
                 Type type = assembly.GetType(typeName);
                 if (type != null) return type;
