@@ -148,6 +148,7 @@ namespace UnityGameFramework.Runtime
 
         private static Type FindType(string typeName)
         {
+            // Only the game's own load context: a test may hold other copies of the game's assemblies.
             foreach (var assembly in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(ProcedureComponent).Assembly).Assemblies)
             {
                 Type type = assembly.GetType(typeName);
