@@ -285,8 +285,8 @@ namespace SynoMex
         /// <param name="e"></param>
         private void _OnBurgerCheckOutEvent(object sender, GameEventArgs e)
         {
-            // Counts checkouts since Start or since the last _CheckSpeedUp. Both checks use
-            // equality, so they fire only when the count is exactly 1 or exactly 3.
+            // Counts checkouts since Start. Both checks use equality, so they fire only when the
+            // count is exactly 1 or exactly 3.
             _Param_1 ++;
             
             if (!HasPassGuide(GuideStepEnum.ClickSpeedUp)
@@ -298,8 +298,7 @@ namespace SynoMex
             if (!HasPassGuide(GuideStepEnum.DrinkLevelUp)
                 && _Param_1 == 1)
             {
-                // The DrinkLevelUp hand points at station 0. It appears again after a counter
-                // reset if the step is still unpassed.
+                // The DrinkLevelUp hand points at station 0.
                 _CreateGuideHandFormWorkStation(GuideStepEnum.DrinkLevelUp
                     , _procedureMain.GetGameForm().UIForm.SerialId
                     , 0
@@ -376,9 +375,6 @@ namespace SynoMex
         {
             if (!HasPassGuide(GuideStepEnum.ClickSpeedUp))
             {
-                // Resetting the counter means ClickSpeedUp passes on the third checkout after this
-                // hand appears.
-                _Param_1 = 0;
                 _CreateGuideHandFormWorkStation(GuideStepEnum.ClickSpeedUp
                     , _procedureMain.GetGameForm().UIForm.SerialId
                     , 0

@@ -143,6 +143,7 @@ public class ProcedureMain : ProcedureBase {
                 //背景准备完成,通知背景表演逐个上场
                 mBackground = (GameBackground)GameEntry.Entity.GetEntity(bgEntityId).Logic;
                 mBackground.StartGame();
+                GuideInstance.Instance._CheckLevelUp();
                 break;
             }
             case CommonEventType.TaskFormClosing:
