@@ -121,10 +121,12 @@ namespace SynoMex.Player
         static Button[] Buttons() =>
             new[] { s_Canvas, s_Framework }.SelectMany(root => root.GetComponentsInChildren<Button>()).ToArray();
 
-        /// <summary>Presses the first active Button whose object has this name or whose path ends with it.</summary>
+        /// <summary>Presses the active Button whose object has this name or whose path ends with it; "NAME#N" takes the N-th such button.</summary>
         static void Click(string name, TextWriter output)
         {
-            Button button = Buttons().Where(b => b.name == name.Split('#')[0] || PathOf(b.transform).EndsWith("/" + name.Split('#')[0])).ElementAtOrDefault(name.Contains('#') ? int.Parse(name.Split('#')[1]) - 1 : 0);
+            string[] parts = name.Split('#');
+            int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
+            Button button = Buttons().Where(b => b.name == parts[0] || PathOf(b.transform).EndsWith("/" + parts[0])).ElementAtOrDefault(index);
             if (button == null)
                 output.WriteLine("no active button " + name);
             else if (!button.interactable)
