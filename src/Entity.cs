@@ -9,13 +9,6 @@ namespace SynoMex
     /// </summary>
     public abstract class Entity : EntityLogic
     {
-        [SerializeField]
-        private EntityData m_EntityData = null;
-
-        public Entity()
-        {
-        }
-
         /// <summary>
         /// The framework entity's id, the one ShowEntity, HideEntity and AttachEntity take.
         /// </summary>
@@ -27,44 +20,24 @@ namespace SynoMex
             }
         }
 
-        protected override void OnInit(object userData)
-        {
-            base.OnInit(userData);
-        }
-
         protected override void OnShow(object userData)
         {
             base.OnShow(userData);
 
-            m_EntityData = userData as EntityData;
-            if (m_EntityData == null)
+            EntityData entityData = userData as EntityData;
+            if (entityData == null)
             {
                 Log.Error("Entity data is invalid.");
                 return;
             }
 
-            if (!m_EntityData.UseNativePosition)
+            if (!entityData.UseNativePosition)
             {
-                transform.position = m_EntityData.Position;
+                transform.position = entityData.Position;
             }
 
-            transform.rotation = m_EntityData.Rotation;
-            transform.localScale = m_EntityData.Scale;
-        }
-
-        protected override void OnHide(object userData)
-        {
-            base.OnHide(userData);
-        }
-
-        protected override void OnAttached(EntityLogic childEntity, Transform parentTransform, object userData)
-        {
-            base.OnAttached(childEntity, parentTransform, userData);
-        }
-
-        protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
-        {
-            base.OnUpdate(elapseSeconds, realElapseSeconds);
+            transform.rotation = entityData.Rotation;
+            transform.localScale = entityData.Scale;
         }
     }
 }
