@@ -491,8 +491,8 @@ namespace SynoMex
             if (childEntity is Boss)
             {
                 Boss boss = (Boss)childEntity;
-                // Slot 3 is shared by the challenge boss and the VIP. Dictionary.Add throws if
-                // both are present at once.
+                // Slot 3 is shared by the challenge boss and the VIP. No VIP is offered during a
+                // challenge, so both are never present at once.
                 m_Persons.Add(3, boss);
             }
             else if (childEntity is Tray)
@@ -531,10 +531,10 @@ namespace SynoMex
             }
             int v = UnityEngine.Random.Range(0, totalIndices.Count);
             int index = totalIndices[v];
-            // Always the first non-VIP customer row, so the challenge argument does not affect
-            // which customer appears.
+            // Always the first non-VIP customer row. A challenge's customer gets one of its tasks.
             var customer = GameEntry.DataTable.GetDataTable<DRCustomer>().GetDataRows(p => !p.IsVip).FirstOrDefault();
             CustomerData data = new CustomerData(GameEntry.Entity.GenerateSerialId(), 5, Id, false, customer.Id, index);
+            data.ChallengeTask = challenge != null ? DRChallengeTask.Pick(challenge.Id) : null;
             GameEntry.Entity.ShowCustomer(data);
         }
 

@@ -338,7 +338,8 @@ namespace SynoMex
             BossButton.onClick.AddListener(() =>
             {
                 SoundExtension.PlaySound(GameEntry.Sound, 5);
-                UIExtension.OpenUIForm(GameEntry.UI, UIFormId.BossForm, 1);
+                if (!Global.InChallenge)
+                    UIExtension.OpenUIForm(GameEntry.UI, UIFormId.BossForm, 1);
             });
 
             
@@ -1285,9 +1286,10 @@ namespace SynoMex
             }
             // Chooses VIP or burger with weights from "Advertisement_Type" as "vip,burger".
             // Range(0, a + b + 1) gives a + b + 1 values, so VIP wins a + 1 of them. With the
-            // default 10,10 that is 11 in 21.
+            // default 10,10 that is 11 in 21. During a challenge the boss holds the VIP's seat, so
+            // the burger is chosen.
             int r = UnityEngine.Random.Range(0, minVip + maxVip + 1);
-            if(r <= minVip)
+            if(r <= minVip && !Global.InChallenge)
             {
                 vipBonus = true;
                 ImgVipBonus.gameObject.SetActive(true);

@@ -484,14 +484,14 @@ public class ProcedureMain : ProcedureBase {
     }
 
     private void ReplaceBackground(bool startChallenge) {
-        Global.InChallenge = startChallenge;
         GameEntry.Entity.HideEntity(mBackground.Id);
         ShowBackground(startChallenge);
     }
 
     private void ShowBackground(bool startChallenge=false) {
         // A new serial id is generated on every call, so after a scene switch bgEntityId refers to
-        // the new entity.
+        // the new entity. The challenge flag follows the background that is shown.
+        Global.InChallenge = startChallenge;
         bgEntityId = GameEntry.Entity.GenerateSerialId();
         var buildings = GameEntry.DataTable.GetDataTable<DRScene>();
         var row = buildings.GetDataRow(GameEntry.PersistentData.GetCurrentLevel());

@@ -41,6 +41,34 @@ namespace SynoMex.Tests
             }
         }
 
+        [Fact]
+        public void DuringAChallengeTheBossButtonRefusesAndASceneSwitchEndsIt()
+        {
+            var save = new Dictionary<string, object> { ["Player_Level"] = 6, ["Level_2"] = 0 };
+            foreach (int step in new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 41 }) save["Guide_" + step] = 1;
+            using var game = new Game(save: save);
+            string during = game.Play("wait 1\nclick Image_Button_Boss\nwait 1\nclick Button_BossStart\nwait 3\nclick Image_Button_Boss\nwait 1\nscreen");
+            Assert.Contains("Boss x1", during);
+            Assert.DoesNotContain("form BossForm", during);
+            string after = game.Play("click Image_Button_Scene\nwait 1\nclick Button_Scene#2\nwait 65\nscreen");
+            Assert.DoesNotContain("Boss x1", after);
+            Assert.DoesNotContain("form BossForm", after);
+            Assert.Contains("station WorkStation_201", after);
+        }
+
+        [Fact]
+        public void TheChallengesOwnCustomersGetOneOfItsTasks()
+        {
+            Game.StartHere();
+            Player.Program.Run("click Image_Button_Boss", System.IO.TextWriter.Null);
+            Player.Program.Wait(1);
+            Player.Program.Run("click Button_BossStart", System.IO.TextWriter.Null);
+            Player.Program.Wait(30);
+            var customers = GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Customer>().ToArray();
+            Assert.NotEmpty(customers);
+            Assert.All(customers, c => Assert.Equal(11, c.ChallengeTask?.BossId));
+        }
+
         [Theory]
         [InlineData(0, 11, 0)]
         [InlineData(11, 12, 1)]
