@@ -143,11 +143,14 @@ public class ProcedureMain : ProcedureBase {
                 //背景准备完成,通知背景表演逐个上场
                 mBackground = (GameBackground)GameEntry.Entity.GetEntity(bgEntityId).Logic;
                 mBackground.StartGame();
+                // The shown background starts at a coin factor of 1, so a bought boost is applied again.
+                GetGameForm().UpdateEarningPanel();
                 GuideInstance.Instance._CheckLevelUp();
                 break;
             }
             case CommonEventType.TaskFormClosing:
                 needCheckTask = true;
+                GetGameForm().UpdateScoreAndCoins();
                 break;
             case CommonEventType.PlayerLevelUpgrade: {
                 mBackground.UpgradePlayerLevel();
@@ -295,6 +298,7 @@ public class ProcedureMain : ProcedureBase {
             }
             case CommonEventType.DiamondChanged:
                 GetGameForm().UpdateDiamondText();
+                GetGameForm().UpdateScoreAndCoins();
                 break;
             case CommonEventType.GotNewStar: {
                 if (HasAnyTreasureReward()) {

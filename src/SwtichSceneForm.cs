@@ -196,6 +196,9 @@ namespace SynoMex
                     GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
                     // The coin price is a BigInteger and is deducted as a negative amount.
                     AddCoins(-(BigInteger)objType.Second,false);
+                    var spent = ReferencePool.Acquire<CommonEvent>();
+                    spent.EventType = CommonEventType.CoinsSpent;
+                    GameEntry.Event.Fire(this, spent);
                     
                     sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
                     sdkManager.SceneUnlock.scene = (int)objType.First;

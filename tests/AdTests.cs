@@ -83,6 +83,19 @@ namespace SynoMex.Tests
             Assert.Equal(single.ToString(), BurgerUtility.DrinkCoin(drink, false).ToString());
         }
 
+        [Fact]
+        public void ABoughtEarningBoostHoldsThroughAChallengesStartAndEnd()
+        {
+            StartOn("i\tPlayer_Level\t5", "i\tEarningId\t22", "s\tEarningSetTime\t" + DateTime.Now.ToString(TimeFormat));
+            Assert.Equal(3, BurgerUtility.CoinTimes);
+            Fire(CommonEventType.StartChallenge);
+            Player.Program.Wait(1);
+            Assert.Equal(3, BurgerUtility.CoinTimes);
+            Fire(CommonEventType.ChallengeOver);
+            Player.Program.Wait(1);
+            Assert.Equal(3, BurgerUtility.CoinTimes);
+        }
+
         [Theory]
         [InlineData(0, 0, 600, 800, 600)]        // no boost yet: a fresh one
         [InlineData(100, 300, 200, 7200, 400)]   // what is left plus the new seconds

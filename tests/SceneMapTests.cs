@@ -109,6 +109,14 @@ namespace SynoMex.Tests
             Assert.Empty((ArrayList)Call("CanUnlockSceneByAd"));
         }
 
+        [Fact]
+        public void ASceneBoughtWithCoinsLeavesTheMainFormShowingTheRest()
+        {
+            using var game = new Game(save: new Dictionary<string, object> { ["Player_Level"] = 6, ["CoinCount"] = "10000" });
+            game.Play("wait 2\nclick Image_Button_Scene\nwait 1\nclick Button_UnlockCoin\nwait 1\nclick Button_CloseScene\nwait 1");
+            Assert.Equal("text Text_Coin: 5K", game.Screen("text Text_Coin"));
+        }
+
         [Theory]
         [InlineData(6, "Button_UnlockCoin", "Not enough coins")]
         [InlineData(5, "Button_UnlockDiamond", "Not enough diamonds")]

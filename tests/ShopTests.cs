@@ -37,6 +37,14 @@ namespace SynoMex.Tests
             Assert.False(saved.ContainsKey("BuyCoinsTimes_High"));
         }
 
+        [Fact]
+        public void TheMainFormShowsTheBoughtCoinsOnceTheShopCloses()
+        {
+            using var game = new Game(save: Save(100));
+            game.Play("wait 2\nclick Image_Button_Shop\nwait 1\nclick Button_TabShop\nwait 1\nclick Button_LowCoin\nwait 1\nclick Button_CloseShop\nwait 1");
+            Assert.Equal("text Text_Coin: 101K", game.Screen("text Text_Coin"));
+        }
+
         [Theory]
         [InlineData(0)]
         [InlineData(1)]

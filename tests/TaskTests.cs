@@ -27,6 +27,7 @@ namespace SynoMex.Tests
             Assert.Equal(40, game.Stat("diamonds"));
             game.Play("click Button_CloseTask\nwait 1");
             Assert.DoesNotContain("Text_TaskTip", game.Play("screen"));
+            Assert.Equal("text Text_Coin: 30", game.Screen("text Text_Coin"));
             var save = game.Save();
             Assert.Equal("104", save["CurrentTaskId_Type_PlayerLevelTask"]);
             Assert.Equal("202", save["CurrentTaskId_Type_FunctionLevelTask"]);
