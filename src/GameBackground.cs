@@ -94,6 +94,7 @@ namespace SynoMex
 
             BurgerUtility.CoinTimes = 1;
             customerCor = StartCoroutine(StartProductCustomer());
+            StartCoroutine(StartPlayTimeSend());
             UpdateSuperDrinkCount();
 
             // The interstitial timer starts when the screen is shown, so the first time-based ad
@@ -459,20 +460,14 @@ namespace SynoMex
 
         public void UpgradePlayerLevel()
         {
-            int first = -1;
-            // Station 0 is skipped. Only the first station that can be unlocked is enabled per
-            // level-up.
+            // Station 0 is skipped. Every station that the level reaches is enabled, as on a
+            // restart.
             for (int i = 1; i < m_WorkStations.Count; i++)
             {
                 if (m_WorkStations[i].CanUnlock())
                 {
-                    first = i;
-                    break;
+                    m_WorkStations[i].UpdateEnableStatus();
                 }
-            }
-            if (first > 0)
-            {
-                m_WorkStations[first].UpdateEnableStatus();
             }
         }
 

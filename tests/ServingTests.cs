@@ -28,6 +28,14 @@ namespace SynoMex.Tests
         }
 
         [Fact]
+        public void PlayTimeIsSentAtTheStartAndEveryMinute()
+        {
+            using var game = new Game();
+            game.Play("wait 130");
+            Assert.Equal(3, game.Output.ToString().Split("SendCustomEvent playtime").Length - 1);
+        }
+
+        [Fact]
         public void EachUnlockedStationServesTheCustomerAndScoreGrowsWithTheCoins()
         {
             using var game = new Game(save: new Dictionary<string, object>

@@ -87,6 +87,15 @@ namespace SynoMex.Tests
         }
 
         [Fact]
+        public void ALevelUpOffersTheUnlockOfEveryStationTheLevelReaches()
+        {
+            using var game = new Game(save: new Dictionary<string, object> { ["Player_Level"] = 2, ["CoinCount"] = "0", ["TotalScore"] = "400" });
+            game.Play("wait 1\nclick Image_Button\nwait 1\nclick Button_LevelUpClaim\nwait 1");
+            Assert.Contains("button Button_Unlock_102", game.Screen("station WorkStation_102"));
+            Assert.Contains("button Button_Unlock_103", game.Screen("station WorkStation_103"));
+        }
+
+        [Fact]
         public void AtLevelZeroTheFactorsAreTheDefaultParams()
         {
             Start("i Player_Level 0");
