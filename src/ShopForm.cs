@@ -703,24 +703,20 @@ namespace SynoMex
 			}
 			else
 			{
-				// 是否是第二天获得 day不同
+				// 是否是第二天获得 日期不同
 				var gotTimes = GameEntry.PersistentData.GotFreeDiamondTimes();
-				if (gotTimes >= timePerDay)
+				// 判断时间 是否是同一天
+				if (getTime.Date == System.DateTime.Now.Date)
 				{
-					// 判断时间 是否是同一天
-					if (getTime.Day == System.DateTime.Now.Day)
+					// 同一天 次数用完就还不能获取
+					if (gotTimes >= timePerDay)
 					{
-						// 同一天 判断时间 在0点到23：59：59之间就还不能获取
-						if ((DateTime.Now - getTime).Hours < 24)
-						{
-							flag = true;
-						}
+						flag = true;
 					}
-
-					if (!flag)
-					{
-						GameEntry.PersistentData.SetGotFreeDiamondTimes(0);
-					}
+				}
+				else
+				{
+					GameEntry.PersistentData.SetGotFreeDiamondTimes(0);
 				}
 			}
 

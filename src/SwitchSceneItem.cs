@@ -151,6 +151,7 @@ namespace SynoMex
 
 
             CurScenePanel.SetActive(curId == sceneId);
+            CurScenePanel.GetComponentInChildren<Text>(true).text = LocalizeFormatHelper.GetLocalizedString("Scene_Current");
         
             var locked = true;
 

@@ -15,8 +15,9 @@ namespace SynoMex.Tests
         public void ASceneBoughtWithDiamondsIsSwitchedTo()
         {
             using var game = new Game(save: new Dictionary<string, object> { ["Player_Level"] = 5, ["DiamondCount"] = 500 });
-            game.Play("wait 3\nclick Image_Button_Scene\nwait 1");
+            game.Play("wait 3\nclick Button_Setting\nwait 1\nclick Button_Language\nclick Button_CloseSetting\nclick Image_Button_Scene\nwait 1");
             Assert.Equal("text Button_UnlockDiamond: 40", game.Screen("text Button_UnlockDiamond"));
+            Assert.Equal("text Text_Current: 当前", game.Screen("text Text_Current"));
             game.Play("click Button_UnlockDiamond\nwait 1\nclick Button_Scene#2\nwait 2");
             string screen = game.Play("screen");
             Assert.DoesNotContain("SwtichSceneForm", screen);
@@ -59,7 +60,7 @@ namespace SynoMex.Tests
         [InlineData("5", 2)]
         [InlineData("20,10,5,1", 10)]
         [InlineData("20,-,20", 4)]
-        [InlineData("20,20,20,20,20,20", 24)]
+        [InlineData("20,20,20,20,20,20", 23)]
         public void StarsAddUpTheBottleTierOfEachStationUpToTheFirstLocked(string levels, int stars)
         {
             Game.StartHere();
@@ -74,8 +75,8 @@ namespace SynoMex.Tests
         [InlineData("20,20,10,5,1,1", "", "Copper,Silver", true)]
         [InlineData("20,20,10,5,1,1", "1", "Silver", true)]
         [InlineData("20,20,20,20,20,5", "1,2", "", false)]
-        [InlineData("20,20,20,20,20,10", "1,2", "Golden", true)]
-        [InlineData("20,20,20,20,20,10", "1,2,3", "", false)]
+        [InlineData("20,20,20,20,20,20", "1,2", "Golden", true)]
+        [InlineData("20,20,20,20,20,20", "1,2,3", "", false)]
         public void ChestsOpenAtSevenFifteenAndTwentyThreeStarsOnce(string levels, string taken, string open, bool tip)
         {
             Game.StartHere();

@@ -55,6 +55,20 @@ namespace SynoMex.Tests
         }
 
         [Theory]
+        [InlineData(0, 1, 2)]
+        [InlineData(1, 0, 3)]
+        [InlineData(0, 0, 3)]
+        public void FreeGemsTakenCountFromNoneOnANewCalendarDay(int monthsAgo, int daysAgo, int taken)
+        {
+            bool newDay = monthsAgo + daysAgo > 0;
+            using var game = new Game(save: Save(50, ("GotFreeDiamondTimes", taken), ("FreeDiamondTime", Time(DateTime.Today.AddMonths(-monthsAgo).AddDays(-daysAgo)))));
+            string shown = game.Play("wait 3\nclick Image_Button_Shop\nwait 2\nclick Button_FreeDiamond\nwait 1\nscreen");
+            Assert.Equal(!newDay, shown.Contains("Text_More: No more free gems today"));
+            Assert.Equal(newDay ? 55 : 50, game.Stat("diamonds"));
+            Assert.Equal(newDay ? "1" : "3", game.Save()["GotFreeDiamondTimes"]);
+        }
+
+        [Theory]
         [InlineData(239, false)]
         [InlineData(241, true)]
         public void FreeGemsComeByVideoOnceTheCooldownFromTheTableIsOver(int minutesAgo, bool granted)
