@@ -45,7 +45,7 @@ namespace SynoMex.Tests
         public void DuringAChallengeTheBossButtonRefusesAndASceneSwitchEndsIt()
         {
             var save = new Dictionary<string, object> { ["Player_Level"] = 6, ["Level_2"] = 0 };
-            foreach (int step in new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 41 }) save["Guide_" + step] = 1;
+            foreach (int step in System.Enum.GetValues<GuideStepEnum>()) save["Guide_" + step] = 1;
             using var game = new Game(save: save);
             string during = game.Play("wait 1\nclick Image_Button_Boss\nwait 1\nclick Button_BossStart\nwait 3\nclick Image_Button_Boss\nwait 1\nscreen");
             Assert.Contains("Boss x1", during);
