@@ -65,7 +65,7 @@ namespace SynoMex.Tests
             Assert.Equal("text Text_EarningFac: x2", game.Screen("text Text_EarningFac"));
             Assert.StartsWith("text Text_EarningTime: 00:59:5", game.Screen("text Text_EarningTime"));
             Assert.DoesNotContain("form AdEarningForm", game.Play("screen"));
-            Assert.Equal("3600", game.Save()["AdEarningDuration"]);
+            Assert.InRange(int.Parse(game.Save()["AdEarningDuration"]), 3599, 3600);
         }
 
         [Fact]

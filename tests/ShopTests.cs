@@ -81,12 +81,12 @@ namespace SynoMex.Tests
         [InlineData(241, true)]
         public void FreeGemsComeByVideoOnceTheCooldownFromTheTableIsOver(int minutesAgo, bool granted)
         {
-            using var game = new Game(save: Save(50, ("GotFreeDiamondTimes", 1), ("FreeDiamondTime", Time(DateTime.Now.AddMinutes(-minutesAgo)))));
+            using var game = new Game(save: Save(50, ("GotFreeDiamondTimes", 0), ("FreeDiamondTime", Time(DateTime.Now.AddMinutes(-minutesAgo)))));
             string shown = game.Play("wait 3\nclick Image_Button_Shop\nwait 2\nclick Button_FreeDiamond\nwait 1\nscreen");
             Assert.Equal(granted ? 55 : 50, game.Stat("diamonds"));
             Assert.Contains("button Button_FreeDiamond (not interactable)", shown);
             if (granted) Assert.Contains("Text_CD: 03:59:5", shown);
-            Assert.Equal(granted ? "2" : "1", game.Save()["GotFreeDiamondTimes"]);
+            Assert.Equal(granted ? "1" : "0", game.Save()["GotFreeDiamondTimes"]);
         }
 
         [Theory]
