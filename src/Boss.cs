@@ -6,6 +6,7 @@ using GameFramework.Event;
 using UnityEngine;
 
 using GameFramework.DataTable;
+using System.Globalization;
 
 
 namespace SynoMex
@@ -51,7 +52,7 @@ namespace SynoMex
                 var dataParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "GoldenDrink");
                 if (dataParam != null)
                 {
-                    param = decimal.Parse(dataParam.Value);
+                    param = decimal.Parse(dataParam.Value, CultureInfo.InvariantCulture);
                 }
                 // The multiplier is scaled to thousandths. For example, 1.5 and price 40 give 1500
                 // * 40 / 1000 = 60. Digits beyond three places are dropped.

@@ -127,8 +127,7 @@ namespace SynoMex
                      // unit; a 120x300 sprite gives width 1.2 and max height 3.
                      _bottleWidth = sp.rect.size.x / 100f;
                      _maxLiquidHeight = sp.rect.size.y / 100f;
-                     // Fill speed depends on the max height, so it is recomputed only once the
-                     // sprite size is known.
+                     // The fill speed follows the making time of the level just set up.
                      UpdateFillSpeed();
                  }, false);
                 // A super bottle shows no mask or liquid, since it fills at once.
@@ -164,6 +163,16 @@ namespace SynoMex
 
                     GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_Burger_Perfect"), new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                     {
+                        // As for the material, a bottle hidden before the load finishes gets no
+                        // particle; a second load replaces the first particle.
+                        if (!isActiveAndEnabled)
+                        {
+                            return;
+                        }
+                        if (goldenParticle != null)
+                        {
+                            UnityEngine.Object.Destroy(goldenParticle);
+                        }
                         GameObject go = asset as GameObject;
 
                         GameObject obj = Instantiate(go);
@@ -351,9 +360,9 @@ namespace SynoMex
                 sec = vipInfo.MakingTime;
                 IsVip = true;
             }
-            // Speed is the per-step increment of Value; for example a max height of 3, 5 seconds
-            // and 50 frames per second give 3 / 5 / 50 = 0.012.
-            Speed = _maxLiquidHeight / (sec) / GameEntry.Base.FrameRate;
+            // Speed is the per-step increment of Value, which FixedUpdate adds; for example 5
+            // seconds at fixed steps of 0.02 s give 0.02 / 5 = 0.004, full after 250 steps.
+            Speed = Time.fixedDeltaTime / (sec);
         }
 
         public void SwitchToSuper(DRDrink drink)

@@ -1,6 +1,7 @@
 using System.Numerics;
 using GameFramework.Event;
 using GameFramework;
+using System.Globalization;
 namespace SynoMex
 {
     /// <summary>
@@ -135,7 +136,7 @@ namespace SynoMex
             {
                 DRParam factorParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Price_Multiple");
                 if (factorParam != null)
-                    return float.Parse(factorParam.Value);
+                    return float.Parse(factorParam.Value, CultureInfo.InvariantCulture);
                 return 1f;
             }
             int SceneId = GameEntry.PersistentData.GetCurrentLevel();
@@ -157,7 +158,7 @@ namespace SynoMex
                 DRParam factorParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Price_GoldenRatio");
                 if (factorParam != null)
                 {
-                    return float.Parse(factorParam.Value);
+                    return float.Parse(factorParam.Value, CultureInfo.InvariantCulture);
                 }
                 return 0.1f;
             }
@@ -178,7 +179,7 @@ namespace SynoMex
             DRParam speedParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Conveyer_Speed");
             if (speedParam != null)
             {
-                speed = float.Parse(speedParam.Value);
+                speed = float.Parse(speedParam.Value, CultureInfo.InvariantCulture);
             }
 
             int level = GameEntry.PersistentData.GetSpeedLevel(0);
@@ -188,7 +189,7 @@ namespace SynoMex
                 speedParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Speed_Conveyer");
                 if (speedParam != null)
                 {
-                    multiple = float.Parse(speedParam.Value);
+                    multiple = float.Parse(speedParam.Value, CultureInfo.InvariantCulture);
                 }
             }
             else
@@ -211,7 +212,7 @@ namespace SynoMex
             DRParam speedParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Conveyer_Spacing");
             if (speedParam != null)
             {
-                speed = float.Parse(speedParam.Value);
+                speed = float.Parse(speedParam.Value, CultureInfo.InvariantCulture);
             }
 
             int level = GameEntry.PersistentData.GetSpeedLevel(0);
@@ -221,7 +222,7 @@ namespace SynoMex
                 speedParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Speed_Spacing");
                 if (speedParam != null)
                 {
-                    multiple = float.Parse(speedParam.Value);
+                    multiple = float.Parse(speedParam.Value, CultureInfo.InvariantCulture);
                 }
             }
             else
@@ -245,7 +246,7 @@ namespace SynoMex
             if (level == 0)
             {
                 DRParam customerRatio = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Customer_Frequency");
-                ratio = float.Parse(customerRatio.Value);
+                ratio = float.Parse(customerRatio.Value, CultureInfo.InvariantCulture);
             }
             else
             {
@@ -306,7 +307,7 @@ namespace SynoMex
                 DRParam multipleParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "GoldenDrink");
                 if (multipleParam != null)
                 {
-                    goldenTimes = decimal.Parse(multipleParam.Value);
+                    goldenTimes = decimal.Parse(multipleParam.Value, CultureInfo.InvariantCulture);
                 }
 
                 // Digits beyond the thousandths are dropped by the int cast.

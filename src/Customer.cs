@@ -7,6 +7,7 @@ using GameFramework;
 using GameFramework.Event;
 using GameFramework.Resource;
 using UnityEngine;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -269,9 +270,9 @@ namespace SynoMex
             var data = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Customer_Movement");
             if (data != null)
             {
-                // float.Parse throws if Customer_Movement is not a number in the current culture.
-                // If the row is missing, 0.02 is kept.
-                Speed = float.Parse(data.Value);
+                // The table writes a dot for decimals whatever the device's culture. If the row is
+                // missing, 0.02 is kept.
+                Speed = float.Parse(data.Value, CultureInfo.InvariantCulture);
             }
             //IsVip
             IsVip = customerData.IsVip;
@@ -338,19 +339,16 @@ namespace SynoMex
                     sr.sprite = sp;
                 });
 
-                // Only sex 2 gets a back-hair sprite, taken from the same hair row. Otherwise it
-                // is cleared so a reused instance drops its old sprite.
-                if(sex == 2)
+                // Only sex 2 gets a back-hair sprite, from the second image of the same hair row.
+                // Otherwise it is cleared so a reused instance drops its old sprite.
+                if(sex == 2 && parts.ElementAt(rd).SecondImage != null)
                 {
-                    if (parts.ElementAt(rd).SecondImage != null)
+                    ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).SecondImage, delegate (Sprite sp)
                     {
-                        ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).SecondImage, delegate (Sprite sp)
-                        {
-                            GameObject go = this.transform.Find("Face/Hair_Back").gameObject;
-                            SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
-                            sr.sprite = sp;
-                        });
-                    }
+                        GameObject go = this.transform.Find("Face/Hair_Back").gameObject;
+                        SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
+                        sr.sprite = sp;
+                    });
                 }
                 else
                 {

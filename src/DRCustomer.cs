@@ -1,5 +1,6 @@
 using GameFramework.DataTable;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -70,11 +71,11 @@ namespace SynoMex
             Id = int.Parse(columnTexts[index++]);
             // bool.Parse accepts only "True" or "False", ignoring case and surrounding whitespace.
             IsVip = bool.Parse(columnTexts[index++]);
-            MakingTime = float.Parse(columnTexts[index++]);
+            MakingTime = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
             // The table puts BurgerCount before VipSpeed and ShowFlag before the animations,
             // unlike the property order. Keep these reads in column order.
             BurgerCount = int.Parse(columnTexts[index++]);
-            VipSpeed = float.Parse(columnTexts[index++]);
+            VipSpeed = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
             EntityId = int.Parse(columnTexts[index++]);
             ShowFlag = int.Parse(columnTexts[index++]);
             EatAnimation = columnTexts[index++];

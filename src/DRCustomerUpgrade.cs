@@ -1,5 +1,6 @@
 using GameFramework.DataTable;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -65,9 +66,9 @@ namespace SynoMex
             SceneId = int.Parse(columnTexts[index++]);
             Level = int.Parse(columnTexts[index++]);
             Price = new BigInteger(columnTexts[index++]);
-            IdleCustomerFactor = float.Parse(columnTexts[index++]);
+            IdleCustomerFactor = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
             CustomerSpace = int.Parse(columnTexts[index++]);
-            UpgradePercentage = float.Parse(columnTexts[index++]);
+            UpgradePercentage = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
 
         }
 

@@ -1,6 +1,7 @@
 using GameFramework.DataTable;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 namespace SynoMex
 {
     /// <summary>
@@ -93,7 +94,7 @@ namespace SynoMex
 
             str = columnTexts[index++];
             splits = str.Split(',');
-            MakingTime = System.Array.ConvertAll<string, float>(splits, float.Parse);
+            MakingTime = System.Array.ConvertAll<string, float>(splits, s => float.Parse(s, CultureInfo.InvariantCulture));
 
             str = columnTexts[index++];
             splits = str.Split(',');

@@ -1,5 +1,6 @@
 using GameFramework.DataTable;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -34,7 +35,7 @@ namespace SynoMex
             Id = int.Parse(columnTexts[index++]);
             ProductId = columnTexts[index++];
             // float.Parse throws on a blank or non-numeric cell.
-            Price = float.Parse(columnTexts[index++]);
+            Price = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
         }
 
         private void AvoidJIT()

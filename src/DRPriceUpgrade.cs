@@ -1,5 +1,6 @@
 using GameFramework.DataTable;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -62,9 +63,9 @@ namespace SynoMex
             SceneId = int.Parse(columnTexts[index++]);
             Level = int.Parse(columnTexts[index++]);
             Price = new BigInteger( columnTexts[index++]);
-            PriceFactor = float.Parse(columnTexts[index++]);
-            GoldenBurger = float.Parse(columnTexts[index++]);
-            UpgradePercentage = float.Parse(columnTexts[index++]);
+            PriceFactor = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
+            GoldenBurger = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
+            UpgradePercentage = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
 
         }
 

@@ -1,5 +1,6 @@
 using GameFramework.DataTable;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -60,10 +61,10 @@ namespace SynoMex
             SceneId = int.Parse(columnTexts[index++]);
             Level = int.Parse(columnTexts[index++]);
             Price = new BigInteger(columnTexts[index++]);
-            ConveyorSpeedFactor = float.Parse(columnTexts[index++]);
+            ConveyorSpeedFactor = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
             // BurgerSpaceFactor is read as an int, unlike the float factors around it.
             BurgerSpaceFactor = int.Parse(columnTexts[index++]);
-            UpgradePercentage = float.Parse(columnTexts[index++]);
+            UpgradePercentage = float.Parse(columnTexts[index++], CultureInfo.InvariantCulture);
 
         }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using GameFramework.DataTable;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -65,8 +66,8 @@ namespace SynoMex
             index++;
             AssetName = text[index++];
             Priority = int.Parse(text[index++]);
-            // float.Parse follows the current culture's decimal separator.
-            Volume = float.Parse(text[index++]);
+            // The table writes a dot for decimals whatever the device's culture.
+            Volume = float.Parse(text[index++], CultureInfo.InvariantCulture);
         }
 
         private void AvoidJIT()

@@ -8,6 +8,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -608,7 +609,7 @@ namespace SynoMex
                 CustomerUpgradeSlider.value = 0f;
 
                 DRParam param = paramTable.GetDataRow(p => p.Name == "Defalut_Customer_Frequency");
-                decimal customerFrequency = decimal.Parse(param.Value);
+                decimal customerFrequency = decimal.Parse(param.Value, CultureInfo.InvariantCulture);
                 string originalStr = LocalizeFormatHelper.GetLocalizedString(customerFrequencyFormat);
                 CustomerFrequencyText.text = LocalizeFormatHelper.FormatValue(originalStr, customerFrequency, "#,###.##");
 
@@ -742,7 +743,7 @@ namespace SynoMex
                 SpeedUpgradePriceText.text = upgradeRow1.Price.CustomString();
                 SpacingSlider.value = 0f;
                 DRParam param = paramTable.GetDataRow(p => p.Name == "Defalut_Speed_Conveyer");
-                float speedFactor = float.Parse(param.Value);
+                float speedFactor = float.Parse(param.Value, CultureInfo.InvariantCulture);
                 SpeedFactorText.text = string.Format("x{0:F1}", speedFactor);
                 param = paramTable.GetDataRow(p => p.Name == "Defalut_Speed_Spacing");
                 int syringeSpacing = int.Parse(param.Value);
@@ -925,11 +926,11 @@ namespace SynoMex
                 p.SceneId == sceneId && p.Level == 1);
 
                 DRParam param = paramTable.GetDataRow(p => p.Name == "Defalut_Price_Multiple");
-                float priceFactor = float.Parse(param.Value);
+                float priceFactor = float.Parse(param.Value, CultureInfo.InvariantCulture);
                 BurgerPriceFactorText.text = string.Format("x{0:F1}", priceFactor);
 
                 param = paramTable.GetDataRow(p => p.Name == "Defalut_Price_GoldenRatio");
-                priceFactor = float.Parse(param.Value);
+                priceFactor = float.Parse(param.Value, CultureInfo.InvariantCulture);
                 string originalStr = LocalizeFormatHelper.GetLocalizedString(upgradeGoldenFormat);
                 // The golden ratio is stored as a fraction and shown as a whole percent, for
                 // example 0.15 shows as 15. The cast cuts off any decimals.

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Numerics;
 using UnityEngine.EventSystems;
 using Vector2 = UnityEngine.Vector2;
+using System.Globalization;
 
 namespace SynoMex
 {
@@ -133,7 +134,7 @@ namespace SynoMex
             int freshGiftLevel = int.Parse(leverParam.Value);
             //概率
             leverParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "FreshGift_Show_Ratio");
-            float ShowRatio = float.Parse(leverParam.Value);
+            float ShowRatio = float.Parse(leverParam.Value, CultureInfo.InvariantCulture);
 
             //如果当前等级大于参数等级
             if (GameEntry.PersistentData.GetPlayerLevel() > freshGiftLevel)

@@ -57,9 +57,7 @@ namespace SynoMex
                 var xpos = BurgerUtility.CustomerIndexToPos(index);
                 var target = bt.transform.position;
                 target.x = xpos;
-                // Uses fixedDeltaTime inside Update, so the step per frame does not follow the
-                // real frame time.
-                bt.transform.position = Vector3.MoveTowards(bt.transform.position, target, speed * Time.fixedDeltaTime);
+                bt.transform.position = Vector3.MoveTowards(bt.transform.position, target, speed * Time.deltaTime);
                 if (Mathf.Abs(bt.transform.position.x - target.x) < 0.001f)
                 {
                     // Only one arrived bottle is kept per frame; if two arrive together, the other

@@ -44,9 +44,9 @@ namespace SynoMex
             base.OnUpdate(elapseSeconds, realElapseSeconds);
             if (_running)
             {
-                // The step per frame is speed × fixedDeltaTime; at 1 and 0.02 that gives 0.02, or
-                // 0.16 while preloading.
-                var speed = (_vipSpeed > 1 ? _vipSpeed : _speed) * Time.fixedDeltaTime;
+                // The step per frame is speed × the frame's time; at 1 and 0.02 s that gives 0.02,
+                // or 0.16 while preloading.
+                var speed = (_vipSpeed > 1 ? _vipSpeed : _speed) * elapseSeconds;
                 if (IsPreloading == true)
                 {
                     speed = speed * _preloadingSpeedFactor;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -25,6 +26,60 @@ namespace SynoMex.Tests
             }
             using (var again = new Game(saveFolder))
                 Assert.Equal(coins, again.Stat("coins"));
+        }
+
+        [Fact]
+        public void ADeviceWritingDecimalsWithACommaReadsTheTablesAlike()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Game.StartHere();
+                Customer customer = GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Customer>().Single();
+                UnityEngine.Vector3 from = customer.transform.position;
+                Player.Program.Wait(0.1f);
+                // Customer_Movement 0.05 a frame: three frames on the way to the seat, not a jump.
+                Assert.InRange(UnityEngine.Vector3.Distance(from, customer.transform.position), 0.14f, 0.16f);
+                Player.Program.Wait(12);
+                // the first drink, 101 at 5 coins, twice that when golden
+                Assert.Contains(GameEntry.PersistentData.GetCoinCount().ToString(), new[] { "5", "10" });
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void TraysBeltsAndFillsKeepTheirPaceInSecondsWhateverTheFrameRate()
+        {
+            Game.StartHere();
+            Player.Program.Wait(4);
+            Bottle Find(System.Func<Bottle, bool> which)
+            {
+                for (int i = 0; i < 600; i++, Player.Program.Wait(1 / 30f))
+                    foreach (var bottle in GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Bottle>())
+                        if (which(bottle)) return bottle;
+                return null;
+            }
+            float speed = BurgerUtility.BurgerConveyorSpeed();
+            Tray tray = GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Tray>().First(t => !t.IsPreloading && t.transform.position.y < 0);
+            float y = tray.transform.position.y;
+            Player.Program.Wait(0.5f);
+            Assert.Equal(speed / 2, tray.transform.position.y - y, 2);
+
+            // on the belt to the seats, at the height the trays stop
+            Bottle served = Find(b => b.transform.position.y > 3.5f && b.transform.position.x != 0);
+            float x = served.transform.position.x;
+            Player.Program.Wait(0.2f);
+            Assert.Equal(speed / 5, System.Math.Abs(served.transform.position.x - x), 2);
+
+            // A bottle art 3 units high fills in the drink's making time all the same.
+            Bottle filling = Find(b => b.IsFilling() && b.Value < 0.2f);
+            filling.GetComponent<UnityEngine.SpriteRenderer>().sprite.rect = new UnityEngine.Rect(0, 0, 120, 300);
+            filling.Material = null;
+            filling.SetupBottole();
+            float value = filling.Value;
+            Player.Program.Wait(0.5f);
+            Assert.Equal(0.5f / filling.Drink.GetMakingTimeByDrinkLevel(1), filling.Value - value, 2);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace SynoMex.Tests
                 ["Player_Level"] = 4, ["CurrentTaskId_Type_PlayerLevelTask"] = 103, ["UpgradePriceLevel_1"] = 1,
                 ["VipShownCount"] = 1, ["SuperBurgerShownCount"] = 2,
             });
-            game.Play("wait 3");
+            game.Play("wait 1");
             Assert.Equal("text Text_TaskTip: !", game.Screen("text Text_TaskTip"));
             game.Play("click Image_Button_Task\nwait 1");
             Assert.Equal("text Text_Desc: Reach player level 4", game.Screen("text Text_Desc: Reach"));
