@@ -789,6 +789,8 @@ namespace SynoMex
             {
                 item.Hide();
             }
+            // The stations' belts report ready again when they are shown next time.
+            m_LineConvoyers.Clear();
             m_VerticalConvoyer.Hide();
             m_HorLeftConvoyer.Hide();
             m_HorRightConvoyer.Hide();
@@ -1044,8 +1046,9 @@ namespace SynoMex
                 }
                 else
                 {
-                    // Outside a challenge, slot 3 must be occupied, or the indexer throws.
-                    p = m_Persons[tray.Bottle.CustomerIndex];
+                    // Outside a challenge, slot 3 may already be empty: a VIP that got enough
+                    // has left, and the bottle is then only hidden.
+                    m_Persons.TryGetValue(tray.Bottle.CustomerIndex, out p);
                     plateIndex = tray.Bottle.CustomerIndex;
                 }
                 if (p != null)

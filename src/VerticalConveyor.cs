@@ -19,6 +19,7 @@ namespace SynoMex
         private float _height;
         private float _trayGap;
         private bool _preloading = false;
+        private bool _trayShowing = false;
         private Vector3 _preloadEndPos;
         private List<Tray> _runningTrays = new List<Tray>();
         private Queue<Tray> _hideTrays = new Queue<Tray>();
@@ -127,6 +128,12 @@ namespace SynoMex
         }
         protected void ShowTray(Vector3 position)
         {
+            // The tray is shown asynchronously; no other is asked for until AttachTray gets it.
+            if (_trayShowing)
+            {
+                return;
+            }
+            _trayShowing = true;
             var serial = GameEntry.Entity.GenerateSerialId();
             var data = new TrayData(serial, 7, ParentEntity.Id, TargetPosition)
             {
@@ -136,6 +143,7 @@ namespace SynoMex
         }
         public void AttachTray(Tray tray)
         {
+            _trayShowing = false;
             _hideTrays.Enqueue(tray);
         }
         /// <summary>
@@ -183,9 +191,7 @@ namespace SynoMex
                     if(_runningTrays.Count > 0 && _runningTrays.Count < howMany)
                     {
                         var tray = _runningTrays.LastOrDefault();
-                        // Compares absolute y values, so spawning assumes base_y and the tray are
-                        // on the same side of zero.
-                        float distance = Mathf.Abs(base_y) - Mathf.Abs(tray.transform.position.y);
+                        float distance = tray.transform.position.y - base_y;
                         var d = _trayGap / 2;
                         if (distance >= d)
                         {

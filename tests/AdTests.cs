@@ -16,11 +16,8 @@ namespace SynoMex.Tests
         /// <summary>The game started in the tests' own context on a save holding these PlayerPrefs lines.</summary>
         static void StartOn(params string[] prefs)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "synomex-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllLines(Path.Combine(folder, "PlayerPrefs.txt"), prefs);
             BurgerUtility.AdEarning = 1;   // as in a new process: an earlier game here may have left its boost
-            Player.Program.Start(folder);
+            Game.StartHere(prefs);
             Player.Program.Wait(1);
         }
 
@@ -170,6 +167,21 @@ namespace SynoMex.Tests
             for (int i = 0; i < 90 && Vip() != null; i++) Player.Program.Wait(1);
             Assert.Null(Vip());
             Assert.True(golden >= expected);
+        }
+
+        [Fact]
+        public void AVipLevelBoughtWhileTheVipWaitsLeavesNoTrayHeldAtTheTop()
+        {
+            StartOn("i\tPlayer_Level\t5", "i\tVipCustomerLevel\t1");
+            Fire(CommonEventType.ShowVipCustomer);
+            Customer Vip() => GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Customer>().FirstOrDefault(c => c.IsVip);
+            for (int i = 0; i < 20 && (Vip() == null || Vip().WantBurgerCount == 0); i++) Player.Program.Wait(1);
+            // The VIP still wants 3; its station now makes 4, the last one after the VIP has left.
+            GameEntry.PersistentData.SetVipLevel(2);
+            Fire(CommonEventType.VipLevelUp);
+            for (int i = 0; i < 90 && Vip() != null; i++) Player.Program.Wait(1);
+            Player.Program.Wait(10);
+            Assert.DoesNotContain(GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Tray>(), t => t.Bottle != null && t.transform.position.y > 3.5f);
         }
 
         [Theory]

@@ -73,9 +73,14 @@ namespace SynoMex.Tests
         public void SetStatic(string type, string name, object value) =>
             Own.Select(n => m_Context.LoadFromAssemblyName(new AssemblyName(n)).GetType(type)).First(t => t != null).GetField(name).SetValue(null, value);
 
-        /// <summary>Starts the game in the tests' own load context, for rules read through the game's types.</summary>
-        public static void StartHere() =>
-            Player.Program.Start(Path.Combine(Path.GetTempPath(), "synomex-test-" + Guid.NewGuid().ToString("N")));
+        /// <summary>Starts the game in the tests' own load context, for rules read through the game's types, on a save holding these PlayerPrefs lines.</summary>
+        public static void StartHere(params string[] prefs)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "synomex-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, "PlayerPrefs.txt"), prefs);
+            Player.Program.Start(folder);
+        }
 
         /// <summary>The save as the game keeps it, after a save point.</summary>
         public Dictionary<string, string> Save()

@@ -111,6 +111,24 @@ namespace SynoMex.Tests
         }
 
         [Fact]
+        public void AStallShownAgainHoldsEachOfItsBeltsOnce()
+        {
+            Game.StartHere("i\tPlayer_Level\t6", "i\tLevel_2\t0");
+            foreach (string scene in new[] { "2", "1", "2", "1" })
+            {
+                Player.Program.Run("click Image_Button_Scene", TextWriter.Null);
+                Player.Program.Wait(1);
+                Player.Program.Run("click Button_Scene#" + scene, TextWriter.Null);
+                Player.Program.Wait(2);
+            }
+            var stall = Entry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<GameBackground>().Single();
+            var belts = (List<LineConveyor>)typeof(GameBackground).GetField("m_LineConvoyers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stall);
+            Assert.Equal(1, Entry.PersistentData.GetCurrentLevel());
+            Assert.NotEmpty(belts);
+            Assert.Equal(belts.Distinct().Count(), belts.Count);
+        }
+
+        [Fact]
         public void ASceneBoughtWithCoinsLeavesTheMainFormShowingTheRest()
         {
             using var game = new Game(save: new Dictionary<string, object> { ["Player_Level"] = 6, ["CoinCount"] = "10000" });
