@@ -14,7 +14,7 @@ namespace SynoMex
         }
 
         /// <summary>
-        /// Clear resets neither property, so a pooled instance keeps the previous values.
+        /// Clear resets both properties, so a pooled instance keeps nothing of its last use.
         /// </summary>
         public CommonEventType EventType
         {
@@ -48,7 +48,8 @@ namespace SynoMex
         /// </summary>
         public override void Clear()
         {
-
+            EventType = default(CommonEventType);
+            ExtraData = null;
         }
     }
 }

@@ -60,19 +60,19 @@ namespace SynoMex
 
         /// <summary>
         /// Weighted pick among the boss's tasks. With ints, Random.Range excludes its upper bound,
-        /// so points runs from 0 to sum. For weights 2 and 3, points 0 to 2 pick the first task and
-        /// 3 to 5 the second. Returns null when the boss has no tasks.
+        /// so points runs from 0 to sum - 1. For weights 2 and 3, points 0 to 1 pick the first task
+        /// and 2 to 4 the second. Returns null when the boss has no tasks.
         /// </summary>
         public static DRChallengeTask Pick(int bossId)
         {
             int sum = GameEntry.DataTable.GetDataTable<DRChallengeTask>().GetDataRows(p => p.BossId == bossId).Sum(p => p.Weight);
-            int points = Random.Range(0, sum + 1);
+            int points = Random.Range(0, sum);
             var tasks = GameEntry.DataTable.GetDataTable<DRChallengeTask>().GetDataRows(p => p.BossId == bossId);
             int start = 0;
             for (var i = 0; i < tasks.Length; i++)
             {
                 start += tasks[i].Weight;
-                if (points <= start)
+                if (points < start)
                 {
                     return tasks[i];
                 }

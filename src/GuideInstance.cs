@@ -409,6 +409,11 @@ namespace SynoMex
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("Guide_Hand")
                 , new LoadAssetCallbacks((a, b, c, d) =>
                 {
+                    // A step passed while the hand was loading gets no hand.
+                    if (HasPassGuide(stepEnum))
+                    {
+                        return;
+                    }
                     GameObject prefab = b as GameObject;
                     GameObject go = Object.Instantiate(prefab);
                     
@@ -479,6 +484,10 @@ namespace SynoMex
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("Guide_Hand")
                 , new LoadAssetCallbacks((a, b, c, d) =>
                 {
+                    if (HasPassGuide(stepEnum))
+                    {
+                        return;
+                    }
                     GameObject prefab = b as GameObject;
                     GameObject go = Object.Instantiate(prefab);
                     

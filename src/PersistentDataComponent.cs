@@ -210,7 +210,7 @@ namespace SynoMex
         /// </summary>
         /// <param name="key"></param>
         /// <param name="value"></param>
-        public void SetFloatValue(string key, int value, bool onlyInMemory = false)
+        public void SetFloatValue(string key, float value, bool onlyInMemory = false)
         {
             if (onlyInMemory)
             {

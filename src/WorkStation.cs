@@ -154,8 +154,9 @@ namespace SynoMex
             LevelUpButton.onClick.AddListener(() =>
             {
                 SoundExtension.PlaySound(GameEntry.Sound, (int)SoundDefine.UI_Multiclick);
-                // Replays the particle effect only when it is emitting or fully stopped.
-                if (_pLevelUp.isEmitting || _pLevelUp.isStopped)
+                // Replays the particle effect, once loaded, only when it is emitting or fully
+                // stopped.
+                if (_pLevelUp != null && (_pLevelUp.isEmitting || _pLevelUp.isStopped))
                 {
                     _pLevelUp.Play();
                 }
