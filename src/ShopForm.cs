@@ -606,7 +606,7 @@ namespace SynoMex
 			GameObject g = null;
 			foreach (var effect in coinEffects)
 			{
-				if (effect.GetComponent<ParticleSystem>().isPlaying)
+				if (effect == null || effect.GetComponent<ParticleSystem>().isPlaying)
 				{
 					continue;
 				}
@@ -623,7 +623,7 @@ namespace SynoMex
 			GameObject g = null;
 			foreach (var effect in diamondEffects)
 			{
-				if (effect.GetComponent<ParticleSystem>().isPlaying)
+				if (effect == null || effect.GetComponent<ParticleSystem>().isPlaying)
 				{
 					continue;
 				}

@@ -139,9 +139,9 @@ namespace SynoMex
             // three are busy. Callers skip the effect in that case.
             foreach(var item in coinEffects)
             {
-                // The entries are null until the asynchronous load has finished, so this line
-                // needs the effects to be loaded first.
-                if (item.GetComponent<ParticleSystem>().isPlaying)
+                // The entries are null until the asynchronous load has finished; such an entry is
+                // skipped like a busy one.
+                if (item == null || item.GetComponent<ParticleSystem>().isPlaying)
                     continue;
 
                 obj = item;
@@ -155,7 +155,7 @@ namespace SynoMex
             GameObject obj = null;
             foreach (var item in diamondEffects)
             {
-                if (item.GetComponent<ParticleSystem>().isPlaying)
+                if (item == null || item.GetComponent<ParticleSystem>().isPlaying)
                     continue;
 
                 obj = item;
