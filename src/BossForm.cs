@@ -83,6 +83,7 @@ namespace SynoMex
             DRChallenge CurrChallenge = DRChallenge.CurrentChallenge();
             PanelWin.SetActive(false);
             ImageLose.SetActive(false);
+            ChallengesClearPanel.SetActive(false);
             if (state == 1)
             {
                 PanelFrame.SetActive(true);
@@ -288,7 +289,7 @@ namespace SynoMex
                 yield return new WaitForSeconds(1f);
             }
             WaitImage.gameObject.SetActive(false);
-            StartImage.gameObject.SetActive(true);
+            StartImage.gameObject.SetActive(!ChallengesClearPanel.activeSelf);
         }
 
         private void AnimateClose(int flag = 0)

@@ -42,6 +42,20 @@ namespace SynoMex.Tests
         }
 
         [Fact]
+        public void TheClearedPanelOffersNoStartAfterTheCooldownAndIsGoneForTheNextScenesChallenge()
+        {
+            var save = Stall(13, System.DateTime.Now.AddSeconds(-280).ToString("yyyy-MM-dd HH:mm:ss"), 1);
+            save["Level_2"] = 0;
+            using var game = new Game(save: save);
+            string cleared = game.Play("wait 2\nclick Image_Button_Boss\nwait 25\nscreen");
+            Assert.Contains("text Text_NextScene", cleared);
+            Assert.DoesNotContain("button Button_BossStart", cleared);
+            string next = game.Play("click Button_BossClose\nwait 1\nclick Image_Button_Scene\nwait 1\nclick Button_Scene#2\nwait 3\nclick Image_Button_Boss\nwait 1\nscreen");
+            Assert.Contains("form BossForm", next);
+            Assert.DoesNotContain("Text_NextScene", next);
+        }
+
+        [Fact]
         public void DuringAChallengeTheBossButtonRefusesAndASceneSwitchEndsIt()
         {
             var save = new Dictionary<string, object> { ["Player_Level"] = 6, ["Level_2"] = 0 };
