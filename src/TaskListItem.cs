@@ -112,9 +112,8 @@ namespace SynoMex
                 }
                 else
                 {
-                    // LockedPanel and BtnGet.SetActive are set only on this path, so a row that
-                    // was locked and is later completed keeps a hidden button unless something
-                    // else restores it.
+                    // A locked row hides its button; EnableButton shows it again once the goal is
+                    // reached.
                     LockedPanel.SetActive(true);
                     BtnGet.gameObject.SetActive(false);
                     // Worked example: level 3 against a target of 10 gives a slider value of 0.3
@@ -337,6 +336,7 @@ namespace SynoMex
         private void EnableButton()
         {
             LockedPanel.SetActive(false);
+            BtnGet.gameObject.SetActive(true);
             BtnGet.interactable = true;
             var dda = BtnGet.gameObject.GetComponent<DG.Tweening.DOTweenAnimation>();
             dda.DOPlayById("Button_Zoom");
