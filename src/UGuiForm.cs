@@ -129,9 +129,9 @@ namespace SynoMex
         protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
-            // GetKey is true on every frame the key is held, so this calls the handler once per
-            // frame until the key is released.
-            if (Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
+            // GetKeyDown is true only on the frame the key goes down, so a held key calls the
+            // handler once.
+            if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
             {
                 AndroidBackButtonClicked();
             }
