@@ -1285,11 +1285,11 @@ namespace SynoMex
                 maxVip = int.Parse(parts[1]);
             }
             // Chooses VIP or burger with weights from "Advertisement_Type" as "vip,burger".
-            // Range(0, a + b + 1) gives a + b + 1 values, so VIP wins a + 1 of them. With the
-            // default 10,10 that is 11 in 21. During a challenge the boss holds the VIP's seat, so
-            // the burger is chosen.
-            int r = UnityEngine.Random.Range(0, minVip + maxVip + 1);
-            if(r <= minVip && !Global.InChallenge)
+            // Range(0, a + b) gives a + b values, so VIP wins a of them. With the default 10,10
+            // that is 10 in 20. During a challenge the boss holds the VIP's seat, so the burger is
+            // chosen.
+            int r = UnityEngine.Random.Range(0, minVip + maxVip);
+            if(r < minVip && !Global.InChallenge)
             {
                 vipBonus = true;
                 ImgVipBonus.gameObject.SetActive(true);

@@ -117,8 +117,8 @@ namespace SynoMex.Tests
         }
 
         [Theory]
-        [InlineData("10,10", 11 / 21.0)]
-        [InlineData("0,9", 1 / 10.0)]
+        [InlineData("10,10", 10 / 20.0)]
+        [InlineData("0,9", 0.0)]
         public void BonusOfferPicksTheVipByItsWeight(string weights, double vipShare)
         {
             StartOn("i\tPlayer_Level\t5");
