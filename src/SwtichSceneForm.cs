@@ -44,11 +44,14 @@ namespace SynoMex
             {
                 
                 // Each row loads asynchronously, so rows may be added in completion order rather
-                // than table order. Closing before a load completes leaves that row outside Items
-                // and undestroyed.
+                // than table order. A load that completes after this opening was closed makes no
+                // row.
+                var rows = Items;
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Button_Scene"),new LoadAssetCallbacks(
                     (assetName, asset, duration, userData) =>
                     {
+                        if (!Available || rows != Items)
+                            return;
                         GameObject go = (GameObject)Instantiate(asset as GameObject,ScrollView.content);
                         var switchScene = go.GetComponent<SwitchSceneItem>();
                         // SetData runs right after Instantiate, but Start runs later, so the
