@@ -789,8 +789,6 @@ namespace SynoMex
             {
                 item.Hide();
             }
-            // The stations' belts report ready again when they are shown next time.
-            m_LineConvoyers.Clear();
             m_VerticalConvoyer.Hide();
             m_HorLeftConvoyer.Hide();
             m_HorRightConvoyer.Hide();
@@ -811,8 +809,9 @@ namespace SynoMex
                 m_WorkStations.Add((WorkStation)sender);
                 UpdateVipBurgerCnt();
             }
-            else if (backgroundEvent.EventType == BackEventType.LineConveyorReady)
+            else if (backgroundEvent.EventType == BackEventType.LineConveyorReady && !m_LineConvoyers.Contains((LineConveyor)sender))
             {
+                // A belt shown again with its background reports again; it is kept once.
                 m_LineConvoyers.Add((LineConveyor)sender);
             }
         }

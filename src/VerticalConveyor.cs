@@ -90,6 +90,8 @@ namespace SynoMex
             }
             _runningTrays.Clear();
             _hideTrays.Clear();
+            // A tray still being shown cannot attach to a hidden stall; the next show asks anew.
+            _trayShowing = false;
             base.Hide();
         }
         void OnDestroy()

@@ -111,9 +111,9 @@ namespace SynoMex.Tests
         }
 
         [Fact]
-        public void AStallShownAgainHoldsEachOfItsBeltsOnce()
+        public void AStallShownAgainHoldsEachOfItsBeltsOnceAndServesAStationUnlockedThen()
         {
-            Game.StartHere("i\tPlayer_Level\t6", "i\tLevel_2\t0");
+            Game.StartHere("i\tPlayer_Level\t6", "i\tLevel_2\t0", "s\tCoinCount\t1000");
             foreach (string scene in new[] { "2", "1", "2", "1" })
             {
                 Player.Program.Run("click Image_Button_Scene", TextWriter.Null);
@@ -124,8 +124,12 @@ namespace SynoMex.Tests
             var stall = Entry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<GameBackground>().Single();
             var belts = (List<LineConveyor>)typeof(GameBackground).GetField("m_LineConvoyers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stall);
             Assert.Equal(1, Entry.PersistentData.GetCurrentLevel());
-            Assert.NotEmpty(belts);
-            Assert.Equal(belts.Distinct().Count(), belts.Count);
+            Assert.Equal(6, belts.Count);
+            bool served = false;
+            Entry.Event.Subscribe(BurgerCheckOutEvent.EventId, (s, e) => served |= ((BurgerCheckOutEvent)e).Drink.Id == 102);
+            Player.Program.Run("click Button_Unlock_102", TextWriter.Null);
+            Player.Program.Wait(30);
+            Assert.True(served);
         }
 
         [Fact]
