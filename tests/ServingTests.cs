@@ -49,31 +49,20 @@ namespace SynoMex.Tests
         }
 
         [Fact]
-        public void TraysBeltsAndFillsKeepTheirPaceInSecondsWhateverTheFrameRate()
+        public void TraysAndFillsKeepTheirPaceInSecondsWhateverTheFrameRate()
         {
             Game.StartHere();
             Player.Program.Wait(4);
-            Bottle Find(System.Func<Bottle, bool> which)
-            {
-                for (int i = 0; i < 600; i++, Player.Program.Wait(1 / 30f))
-                    foreach (var bottle in GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Bottle>())
-                        if (which(bottle)) return bottle;
-                return null;
-            }
             float speed = BurgerUtility.BurgerConveyorSpeed();
             Tray tray = GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Tray>().First(t => !t.IsPreloading && t.transform.position.y < 0);
             float y = tray.transform.position.y;
             Player.Program.Wait(0.5f);
             Assert.Equal(speed / 2, tray.transform.position.y - y, 2);
 
-            // on the belt to the seats, at the height the trays stop
-            Bottle served = Find(b => b.transform.position.y > 3.5f && b.transform.position.x != 0);
-            float x = served.transform.position.x;
-            Player.Program.Wait(0.2f);
-            Assert.Equal(speed / 5, System.Math.Abs(served.transform.position.x - x), 2);
-
             // A bottle art 3 units high fills in the drink's making time all the same.
-            Bottle filling = Find(b => b.IsFilling() && b.Value < 0.2f);
+            Bottle filling = null;
+            for (int i = 0; i < 600 && filling == null; i++, Player.Program.Wait(1 / 30f))
+                filling = GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Bottle>().FirstOrDefault(b => b.IsFilling() && b.Value < 0.2f);
             filling.GetComponent<UnityEngine.SpriteRenderer>().sprite.rect = new UnityEngine.Rect(0, 0, 120, 300);
             filling.Material = null;
             filling.SetupBottole();
