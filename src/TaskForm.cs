@@ -42,6 +42,7 @@ namespace SynoMex
             // opening again without closing would subscribe twice and pay each claim twice.
             GameEntry.Event.Subscribe(TaskItemEvent.EventId, OnItemEvent);
             Items = new Dictionary<int, GameObject>(4);
+            var rows = Items;
 
             // Counts requests started, not rows loaded, so the completed label only shows when no
             // task type has a current goal.
@@ -49,12 +50,14 @@ namespace SynoMex
             var playerLevelTask = Global.GetCurrentTask(TaskType.PlayerLevelTask);
             if (playerLevelTask != null)
             {
-                // Loads are asynchronous, so rows can appear in any order, and a form closed
-                // before a callback fires would still get that row added afterwards.
+                // Loads are asynchronous, so rows can appear in any order; a load that completes
+                // after this opening was closed makes no row.
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Task"),
                     new LoadAssetCallbacks(
                         (assetName, asset, duration, o1) =>
                         {
+                            if (!Available || rows != Items)
+                                return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(playerLevelTask);
@@ -80,6 +83,8 @@ namespace SynoMex
                     new LoadAssetCallbacks(
                         (assetName, asset, duration, o1) =>
                         {
+                            if (!Available || rows != Items)
+                                return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(updateLevelTask);
@@ -97,6 +102,8 @@ namespace SynoMex
                     new LoadAssetCallbacks(
                         (assetName, asset, duration, o1) =>
                         {
+                            if (!Available || rows != Items)
+                                return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(drinkLevelTask);
@@ -114,6 +121,8 @@ namespace SynoMex
                     new LoadAssetCallbacks(
                         (assetName, asset, duration, o1) =>
                         {
+                            if (!Available || rows != Items)
+                                return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(specialTask);
