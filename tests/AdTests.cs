@@ -151,6 +151,8 @@ namespace SynoMex.Tests
             Assert.Equal(2, normalAfter);
         }
 
+        static Customer Vip() => GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Customer>().FirstOrDefault(c => c.IsVip);
+
         [Theory]
         [InlineData(1, false, 3)]   // BurgerCount of the VIP row
         [InlineData(3, true, 10)]   // the saved VIP level's Quantity for each of two stations
@@ -160,7 +162,6 @@ namespace SynoMex.Tests
             int golden = 0;
             GameEntry.Event.Subscribe(BurgerCheckOutEvent.EventId, (s, e) => { if (((BurgerCheckOutEvent)e).IsGolden) golden++; });
             Fire(CommonEventType.ShowVipCustomer);
-            Customer Vip() => GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Customer>().FirstOrDefault(c => c.IsVip);
             Customer vip = null;
             for (int i = 0; i < 20 && (vip == null || vip.WantBurgerCount == 0); i++) { Player.Program.Wait(1); vip = Vip(); }
             Assert.Equal(expected, vip.WantBurgerCount);
@@ -174,7 +175,6 @@ namespace SynoMex.Tests
         {
             StartOn("i\tPlayer_Level\t5", "i\tVipCustomerLevel\t1");
             Fire(CommonEventType.ShowVipCustomer);
-            Customer Vip() => GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Customer>().FirstOrDefault(c => c.IsVip);
             for (int i = 0; i < 20 && (Vip() == null || Vip().WantBurgerCount == 0); i++) Player.Program.Wait(1);
             // The VIP still wants 3; its station now makes 4, the last one after the VIP has left.
             GameEntry.PersistentData.SetVipLevel(2);
