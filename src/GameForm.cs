@@ -109,6 +109,7 @@ namespace SynoMex
         private DateTime EarningCounterDownTime;
         private bool BonusImageColorAnimFlag;
         private Coroutine earningCoroutine;
+        private Coroutine coinCoroutine;
 
         protected override void OnInit(object userData)
         {
@@ -1084,10 +1085,12 @@ namespace SynoMex
         /// </summary>
         private void UpdateCoinText()
         {
-            // StopCoroutine is given a new enumerator instance, so an animation already running is
-            // not stopped by it.
-            StopCoroutine(UpdateCoinsCo(0.5f));
-            StartCoroutine(UpdateCoinsCo(0.5f));
+            // An animation still running is stopped, so two coroutines never write the coin label.
+            if (coinCoroutine != null)
+            {
+                StopCoroutine(coinCoroutine);
+            }
+            coinCoroutine = StartCoroutine(UpdateCoinsCo(0.5f));
             startCoinCnt = GameEntry.PersistentData.GetCoinCount();
         }
 

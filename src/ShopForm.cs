@@ -255,6 +255,7 @@ namespace SynoMex
 
 			coinEffects = new GameObject[3];
 			diamondEffects = new GameObject[3];
+			var effects = coinEffects;
 
 			var Text = LocalizeFormatHelper.GetLocalizedString("Level_Level");
 			LevelText.text = LocalizeFormatHelper.FormatValue(Text, GameEntry.PersistentData.GetPlayerLevel());
@@ -337,7 +338,7 @@ namespace SynoMex
 				}
 			}
 
-			var quantity = FreeDiamondPanel.GetComponentInChildren<Text>();
+			var quantity = FreeDiamondPanel.GetComponentInChildren<Text>(true);
 			data = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_FreeDiamonds_Quantity");
 			if (data != null)
 			{
@@ -558,6 +559,9 @@ namespace SynoMex
 
 			GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_GetReward_Coin"), new LoadAssetCallbacks((assetName, asset, duration, assetData) =>
 			{
+				// A load that completes after this opening was closed makes no effect.
+				if (!Available || effects != coinEffects)
+					return;
 				coinEffects[0] = Instantiate((GameObject)asset);
 				coinEffects[1] = Instantiate((GameObject)asset);
 				coinEffects[2] = Instantiate((GameObject)asset);
@@ -565,6 +569,8 @@ namespace SynoMex
 
 			GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_GetReward_Diamond"), new LoadAssetCallbacks((assetName, asset, duration, assetData) =>
 			{
+				if (!Available || effects != coinEffects)
+					return;
 				diamondEffects[0] = Instantiate((GameObject)asset);
 				diamondEffects[1] = Instantiate((GameObject)asset);
 				diamondEffects[2] = Instantiate((GameObject)asset);

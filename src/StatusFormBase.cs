@@ -59,11 +59,15 @@ namespace SynoMex
             // at once.
             coinEffects = new GameObject[3];
             diamondEffects = new GameObject[3];
+            var effects = coinEffects;
 
-            // Loading is asynchronous, so the arrays stay null-filled until the callbacks run.
+            // Loading is asynchronous, so the arrays stay null-filled until the callbacks run; a
+            // load that completes after this opening was closed makes no effect.
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_GetReward_Coin"), new LoadAssetCallbacks(
                     (a, b, c, d) =>
                     {
+                        if (!Available || effects != coinEffects)
+                            return;
                         coinEffects[0] = Object.Instantiate((GameObject)b, transform);
                         coinEffects[1] = Object.Instantiate((GameObject)b, transform);
                         coinEffects[2] = Object.Instantiate((GameObject)b, transform);
@@ -73,6 +77,8 @@ namespace SynoMex
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_GetReward_Diamond"), new LoadAssetCallbacks(
                     (a, b, c, d) =>
                     {
+                        if (!Available || effects != coinEffects)
+                            return;
                         diamondEffects[0] = Object.Instantiate((GameObject)b, transform);
                         diamondEffects[1] = Object.Instantiate((GameObject)b, transform);
                         diamondEffects[2] = Object.Instantiate((GameObject)b, transform);

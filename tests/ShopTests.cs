@@ -43,6 +43,9 @@ namespace SynoMex.Tests
             using var game = new Game(save: Save(100));
             game.Play("wait 2\nclick Image_Button_Shop\nwait 1\nclick Button_TabShop\nwait 1\nclick Button_LowCoin\nwait 1\nclick Button_CloseShop\nwait 1");
             Assert.Equal("text Text_Coin: 101K", game.Screen("text Text_Coin"));
+            // The shop opens again on the page it was closed on, and sells from it.
+            game.Play("click Image_Button_Shop\nwait 1\nclick Button_LowCoin\nwait 1");
+            Assert.True(game.Stat("coins") >= 103600);
         }
 
         [Theory]
