@@ -31,13 +31,13 @@ namespace SynoMex
             float ratio = 0f;
 
             float standardRatio = standard_width / standard_height;
-            float bigeRatio = device_width / device_height;
+            float deviceRatio = device_width / device_height;
 
-            if (bigeRatio < standardRatio)
+            if (deviceRatio < standardRatio)
             {
                 // Example: a 1080x2340 screen has ratio 0.4615 against 0.5625, so the size grows
                 // by about 1.22.
-                ratio = standardRatio / bigeRatio;
+                ratio = standardRatio / deviceRatio;
                 GetComponent<Camera>().orthographicSize = GetComponent<Camera>().orthographicSize * ratio;
             }
         }
