@@ -48,16 +48,15 @@ namespace SynoMex
             if (isGolden)
             {
                 // The multiplier defaults to 2 when the Param table has no "GoldenDrink" row.
-                var param = (decimal)2;
+                var multiplier = (decimal)2;
                 var dataParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "GoldenDrink");
                 if (dataParam != null)
                 {
-                    param = decimal.Parse(dataParam.Value, CultureInfo.InvariantCulture);
+                    multiplier = decimal.Parse(dataParam.Value, CultureInfo.InvariantCulture);
                 }
                 // The multiplier is scaled to thousandths. For example, 1.5 and price 40 give 1500
                 // * 40 / 1000 = 60. Digits beyond three places are dropped.
-                var cost = (BigInteger)(long)((int)(param * 1000)) * drink.DrinkPrice() / 1000;
-                gotValue += cost;
+                gotValue += (BigInteger)(long)((int)(multiplier * 1000)) * drink.DrinkPrice() / 1000;
             }
             else
             {
