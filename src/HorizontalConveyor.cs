@@ -31,9 +31,9 @@ namespace SynoMex
             // null and Update would then fail on it.
             for (int i=0; i < 4; i ++)
             {
-                var dir = Direction == ConveyorDirection.LeftToRight ? "GearR" : "GearL";
-                var str = "Gear" + (i + 1);
-                var gear = this.transform.Find(dir + "/" + str);
+                var folder = Direction == ConveyorDirection.LeftToRight ? "GearR" : "GearL";
+                var gearName = "Gear" + (i + 1);
+                var gear = this.transform.Find(folder + "/" + gearName);
                 _gears.Add(gear);
             } 
         }
@@ -53,8 +53,7 @@ namespace SynoMex
             Bottle bottle = null;
             foreach (var bt in _bottles)
             {
-                var index = bt.CustomerIndex;
-                var xpos = BurgerUtility.CustomerIndexToPos(index);
+                var xpos = BurgerUtility.CustomerIndexToPos(bt.CustomerIndex);
                 var target = bt.transform.position;
                 target.x = xpos;
                 bt.transform.position = Vector3.MoveTowards(bt.transform.position, target, speed * Time.deltaTime);
