@@ -58,7 +58,7 @@ namespace SynoMex
             GameEntry.Event.Unsubscribe(PlateShownEvent.EventId, OnBottleShown);
         }
 
-        public void UpdateBottoles()
+        public void UpdateBottles()
         {
             if (_bottles != null)
             {
@@ -71,9 +71,9 @@ namespace SynoMex
                 }
             }
         }
-        public void SetTargetPosX(float f)
+        public void SetTargetPosX(float x)
         {
-            _targetPosX = f;
+            _targetPosX = x;
         }
         void OnDestroy()
         {
@@ -85,8 +85,8 @@ namespace SynoMex
         /// </summary>
         void PutBottle()
         {
-            var co = GetComponent<DG.Tweening.DOTweenAnimation>();
-            if (co != null && co.tween.IsPlaying())
+            var tweenAnimation = GetComponent<DG.Tweening.DOTweenAnimation>();
+            if (tweenAnimation != null && tweenAnimation.tween.IsPlaying())
             {
                 return;
             }
@@ -129,8 +129,8 @@ namespace SynoMex
             {
                 // On an empty line, fills the sprite width at one bottle per half gap; a width of
                 // 6 gives 6 / 1 = 6 bottles.
-                var c = Mathf.RoundToInt(sr.size.x / (_bottleGap / 2));
-                for (int i = 0; i < c; i++)
+                var count = Mathf.RoundToInt(sr.size.x / (_bottleGap / 2));
+                for (int i = 0; i < count; i++)
                 {
                     PutBottle();
                 }
@@ -161,14 +161,14 @@ namespace SynoMex
                         }
                     }
                     var last = _bottles.LastOrDefault();
-                    float d = Mathf.Abs(transform.position.x - sr.size.x / 2) - Mathf.Abs(last.transform.position.x);
+                    float room = Mathf.Abs(transform.position.x - sr.size.x / 2) - Mathf.Abs(last.transform.position.x);
                     if (Direction == ConveyorDirection.RightToLeft) {
-                        d = Mathf.Abs(transform.position.x + sr.size.x / 2) - Mathf.Abs(last.transform.position.x);
+                        room = Mathf.Abs(transform.position.x + sr.size.x / 2) - Mathf.Abs(last.transform.position.x);
                     }
                     // A new bottle is added only when there is room at the feeding end and every
                     // requested bottle has already been shown, which keeps requests from piling
                     // up.
-                    if(d >= _bottleGap/2 && _bottleIds.Count == _bottles.Count){
+                    if(room >= _bottleGap/2 && _bottleIds.Count == _bottles.Count){
                         PutBottle();
                     }
                     // Stops the line once the lead bottle reaches the target; DequeueBottle sets
@@ -262,17 +262,17 @@ namespace SynoMex
         /// </summary>
         public void SwitchToSuperDrinkBottle(DRDrink drink, int count)
         {
-            int suc = 0;
+            int switched = 0;
             foreach (var item in _bottles)
             {
-                if(suc >= count)
+                if(switched >= count)
                 {
                     break;
                 }
                 if(!item.IsReady)
                 {
                     item.SwitchToSuper(drink);
-                    suc++;
+                    switched++;
                 }
             }
         }

@@ -211,7 +211,7 @@ namespace SynoMex
                         if(_bottle != null && !_bottle.IsFull) {
                             _bottle.SetupBottole(false);
                         }
-                        Conveyor.UpdateBottoles();
+                        Conveyor.UpdateBottles();
 
                         var evt = ReferencePool.Acquire<CommonEvent>();
                         evt.EventType = CommonEventType.GotNewStar;
