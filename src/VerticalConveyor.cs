@@ -54,10 +54,9 @@ namespace SynoMex
             if (_runningTrays.Count > 0)
             {
                 
-                // Despite the name, this is the first (highest) tray, and it decides when
-                // preloading ends.
-                var last = _runningTrays.FirstOrDefault();
-                _preloading = last.transform.position.y < _preloadEndPos.y;
+                // The first (highest) tray decides when preloading ends.
+                var first = _runningTrays.FirstOrDefault();
+                _preloading = first.transform.position.y < _preloadEndPos.y;
                 SetTrayPreloading(_preloading);
             }
         }
@@ -194,8 +193,7 @@ namespace SynoMex
                     {
                         var tray = _runningTrays.LastOrDefault();
                         float distance = tray.transform.position.y - base_y;
-                        var d = _trayGap / 2;
-                        if (distance >= d)
+                        if (distance >= _trayGap / 2)
                         {
                             // A new tray is spawned only after the lowest one has moved above the
                             // bottom by at least half a gap.
@@ -216,13 +214,13 @@ namespace SynoMex
         {
             Tray tray = null;
             var conveyor = station.Conveyor;
-            var space = conveyor.GetComponent<SpriteRenderer>().size.y;
+            var height = conveyor.GetComponent<SpriteRenderer>().size.y;
             var pos = conveyor.transform.position;
-            var botom = pos.y - space / 2;
+            var bottom = pos.y - height / 2;
             foreach (var tr in _runningTrays)
             {
                 var position = tr.transform.position;
-                if (position.y >= botom && position.y <= pos.y)
+                if (position.y >= bottom && position.y <= pos.y)
                 {
                     if (tr.Bottle == null)
                     {
@@ -251,14 +249,14 @@ namespace SynoMex
             var traySr = tray.GetComponent<SpriteRenderer>();
             // The duration is the time the tray needs to rise to the bottle: the vertical gap to
             // the tray top divided by the tray's speed; a gap of 1 at speed 2 gives 0.5 s.
-            var d = bottle.transform.position.y - tray.transform.position.y - traySr.size.y / 2;
-            var duration = d / tray.Speed;
+            var gap = bottle.transform.position.y - tray.transform.position.y - traySr.size.y / 2;
+            var duration = gap / tray.Speed;
             return duration;
         }
         public IEnumerator PutBottleOnTray(Tray tray, Bottle bottle)
         {
             float time = 0;
-            float orgx = bottle.transform.position.x;
+            float startX = bottle.transform.position.x;
             var bottleSr = bottle.GetComponent<SpriteRenderer>();
             var traySr = tray.GetComponent<SpriteRenderer>();
             var duration = CalcPutBottleDuration(tray, bottle);
@@ -269,7 +267,7 @@ namespace SynoMex
             {
                 bottlePosition = tray.transform.position;
                 time += Time.deltaTime;
-                var x = Mathf.Lerp(orgx, bottlePosition.x, time / duration);
+                var x = Mathf.Lerp(startX, bottlePosition.x, time / duration);
                 bottle.transform.position = new Vector3(x, bottle.transform.position.y, bottle.transform.position.z);
                 yield return new WaitForEndOfFrame();
             }
