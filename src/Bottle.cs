@@ -115,8 +115,8 @@ namespace SynoMex
                 ItemResourceHelper.SharedInstance().LoadBottleRes(Material, (sp) =>
                  {
 
-                     SpriteRenderer burger = GetComponent<SpriteRenderer>();
-                     burger.sprite = sp;
+                     SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
+                     spriteRenderer.sprite = sp;
                      if (changeBottle)
                      {
                          DOTweenAnimation tween = GetComponent<DOTweenAnimation>();
@@ -154,8 +154,8 @@ namespace SynoMex
             ItemResourceHelper.SharedInstance().LoadBottleRes(Material, (sp) =>
             {
                 
-                SpriteRenderer burger = GetComponent<SpriteRenderer>();
-                burger.sprite = sp;
+                SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
+                spriteRenderer.sprite = sp;
 
                 if (IsGolden)
                 {
@@ -222,12 +222,12 @@ namespace SynoMex
                         Value += SpeedFac == 1 ? Speed : Speed * SpeedFac;
                         
                         float liquidHeight = Value * _maxLiquidHeight;
-                        Vector3 localpose = _liquid.transform.localPosition;
+                        Vector3 localPos = _liquid.transform.localPosition;
                         // The liquid sprite is centred, so lifting it by half its height keeps its
                         // bottom at the bottle's base.
-                        localpose.y = liquidHeight / 2f;
+                        localPos.y = liquidHeight / 2f;
                         _liquid.size = new Vector2(_bottleWidth, liquidHeight);
-                        _liquid.transform.localPosition = localpose;
+                        _liquid.transform.localPosition = localPos;
                     }
                     
                 }
@@ -290,14 +290,14 @@ namespace SynoMex
             SpeedFac = 1;
         }
 
-        private void SetGlowStrength(float s)
+        private void SetGlowStrength(float strength)
         {
             
-            curGlowStrength = s;
+            curGlowStrength = strength;
             Material mat = GetComponent<Renderer>().material;
             if(mat != null)
             {
-                mat.SetFloat("_GlowStrength", s);
+                mat.SetFloat("_GlowStrength", strength);
             }
         }
 
