@@ -31,7 +31,7 @@ namespace SynoMex
         /// <summary>
         /// An x target when walking, but a y target for an arriving VIP.
         /// </summary>
-        private float tagPos;
+        private float targetPos;
         private bool goSeat;
 
         private int sortingOrderCnt;
@@ -49,15 +49,15 @@ namespace SynoMex
 
         private Vector3 orgPos;
 
-        private Sprite mouth1;
+        private Sprite mouthSprite;
         private DRParts mouthPart;
-        private Sprite eye1;
+        private Sprite eyeSprite;
         private DRParts eyePart;
 
         /// <summary>
         /// Current bob direction, true while moving up.
         /// </summary>
-        private bool uping = false;
+        private bool movingUp = false;
         private float lerpX = 0;
         private bool leftToRight;
 
@@ -68,16 +68,16 @@ namespace SynoMex
         /// <returns></returns>
         private IEnumerator ChangeImageCo()
         {
-            GameObject obj = this.transform.Find("Head/Face/Eye").gameObject;
-            SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
+            GameObject eyeObj = this.transform.Find("Head/Face/Eye").gameObject;
+            SpriteRenderer eyeSr = eyeObj.GetComponent<SpriteRenderer>();
 
-            GameObject obj2 = this.transform.Find("Head/Face/Mouth").gameObject;
-            SpriteRenderer sr2 = obj2.GetComponent<SpriteRenderer>();
+            GameObject mouthObj = this.transform.Find("Head/Face/Mouth").gameObject;
+            SpriteRenderer mouthSr = mouthObj.GetComponent<SpriteRenderer>();
 
             // Waits 0.1 s, then restores the eye and mouth sprites picked in OnShow.
             yield return new WaitForSeconds(0.1f);
-            sr2.sprite = mouth1;
-            sr.sprite = eye1;
+            mouthSr.sprite = mouthSprite;
+            eyeSr.sprite = eyeSprite;
         }
         #endregion
 
@@ -166,12 +166,12 @@ namespace SynoMex
                     }
                     UnityEngine.UI.Text moneyText = pointObj.GetComponentInChildren<UnityEngine.UI.Text>();
 
-                    DOTweenAnimation[] anis = pointObj.GetComponents<DOTweenAnimation>();
-                    var dotA = anis.FirstOrDefault(p => p.id == "Point_In");
-                    var dotB = anis.FirstOrDefault(p => p.id == "Point_ZoomOut");
+                    DOTweenAnimation[] animations = pointObj.GetComponents<DOTweenAnimation>();
+                    var pointIn = animations.FirstOrDefault(p => p.id == "Point_In");
+                    var zoomOut = animations.FirstOrDefault(p => p.id == "Point_ZoomOut");
 
                     //事件
-                    dotB.tween.OnComplete(() =>
+                    zoomOut.tween.OnComplete(() =>
                     {
                         GameObject.Destroy(pointObj);
                     });
@@ -185,14 +185,14 @@ namespace SynoMex
                     {
                         moneyText.text = new BigInteger(BurgerUtility.DrinkCoin(drink,isGolden).ToString()).CustomString();
                     }
-                    dotA.DOPlayById("Point_In");
+                    pointIn.DOPlayById("Point_In");
                 });
             }
         }
 
-        public void SetTargetPosition(float p)
+        public void SetTargetPosition(float position)
         {
-            tagPos = p;
+            targetPos = position;
         }
 
         public void SetLeavingFlag()
@@ -256,15 +256,14 @@ namespace SynoMex
             resetOrderFlag = false;
             isLeaving = false;
             mouthPart = null;
-            mouth1 = null;
+            mouthSprite = null;
             eyePart = null;
-            eye1 = null;
+            eyeSprite = null;
             challengeValue = (BigInteger)0L;
             CustomerData customerData = (CustomerData)userData;
             ChallengeTask = customerData.ChallengeTask;
             //customer
-            DRCustomer drCustomer = GameEntry.DataTable.GetDataTable<DRCustomer>().GetDataRow(customerData.DRCustomerId);
-            DRCustomer = drCustomer;
+            DRCustomer = GameEntry.DataTable.GetDataTable<DRCustomer>().GetDataRow(customerData.DRCustomerId);
             //speed
             Speed = 0.02f;
             var data = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Customer_Movement");
@@ -278,13 +277,13 @@ namespace SynoMex
             IsVip = customerData.IsVip;
             if (IsVip)
             {
-                var dotm = this.GetComponent<DOTweenAnimation>();
+                var vipInTween = this.GetComponent<DOTweenAnimation>();
                 // A VIP's bob while leaving is centred on where VIP_In ends, so orgPos is captured
                 // only when that tween completes.
-                dotm.tween.OnComplete(() => {
+                vipInTween.tween.OnComplete(() => {
                     orgPos = this.transform.position;
                 });
-                dotm.DOPlayById("VIP_In");
+                vipInTween.DOPlayById("VIP_In");
                 //播放第一帧
                 Animation anim = this.GetComponent<Animation>();
                 // Samples every clip at time 0 so the VIP shows each clip's first-frame pose.
@@ -318,21 +317,21 @@ namespace SynoMex
                 // Sex 0 parts suit either sex, and only parts unlocked at or below the current
                 // level qualify. At least one row must match, or ElementAt throws.
                 var parts = GameEntry.DataTable.GetDataTable<DRParts>().GetDataRows(p => p.PartCategory == DRParts.CustomerPartCategory.Eye && (p.Sex == 0 || p.Sex == sex) && p.SceneId <= sceneId);
-                int cnt = parts.Count();
-                int rd = UnityEngine.Random.Range(0, cnt);
-                eyePart = parts.ElementAt(rd);
+                int count = parts.Count();
+                int index = UnityEngine.Random.Range(0, count);
+                eyePart = parts.ElementAt(index);
                 ItemResourceHelper.SharedInstance().LoadCustomerRes(eyePart.Image, delegate (Sprite sp)
                 {
                     GameObject go = this.transform.Find("Face/Eye").gameObject;
                     SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
-                    this.eye1 = sp;
+                    this.eyeSprite = sp;
                     sr.sprite = sp;
                 });
 
                 parts = GameEntry.DataTable.GetDataTable<DRParts>().GetDataRows(p => p.PartCategory == DRParts.CustomerPartCategory.Hair && (p.Sex == 0 || p.Sex == sex) && p.SceneId <= sceneId);
-                cnt = parts.Count();
-                rd = UnityEngine.Random.Range(0, cnt);
-                ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).Image, delegate (Sprite sp)
+                count = parts.Count();
+                index = UnityEngine.Random.Range(0, count);
+                ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(index).Image, delegate (Sprite sp)
                 {
                     GameObject go = this.transform.Find("Face/Hair_Front").gameObject;
                     SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -341,9 +340,9 @@ namespace SynoMex
 
                 // Only sex 2 gets a back-hair sprite, from the second image of the same hair row.
                 // Otherwise it is cleared so a reused instance drops its old sprite.
-                if(sex == 2 && parts.ElementAt(rd).SecondImage != null)
+                if(sex == 2 && parts.ElementAt(index).SecondImage != null)
                 {
-                    ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).SecondImage, delegate (Sprite sp)
+                    ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(index).SecondImage, delegate (Sprite sp)
                     {
                         GameObject go = this.transform.Find("Face/Hair_Back").gameObject;
                         SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -358,22 +357,22 @@ namespace SynoMex
                 }
 
                 parts = GameEntry.DataTable.GetDataTable<DRParts>().GetDataRows(p => p.PartCategory == DRParts.CustomerPartCategory.Mouth && (p.Sex == 0 || p.Sex == sex) && p.SceneId <= sceneId);
-                cnt = parts.Count();
-                rd = UnityEngine.Random.Range(0, cnt);
-                mouthPart = parts.ElementAt(rd);
+                count = parts.Count();
+                index = UnityEngine.Random.Range(0, count);
+                mouthPart = parts.ElementAt(index);
                 ItemResourceHelper.SharedInstance().LoadCustomerRes(mouthPart.Image, (Sprite sp) =>
                 {
                     var go = this.transform.Find("Face/Mouth").gameObject;
                     SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
-                    this.mouth1 = sp;
+                    this.mouthSprite = sp;
                     sr.sprite = sp;
                 });
 
 
                 parts = GameEntry.DataTable.GetDataTable<DRParts>().GetDataRows(p => p.PartCategory == DRParts.CustomerPartCategory.Clothes && (p.Sex == 0 || p.Sex == sex) && p.SceneId <= sceneId);
-                cnt = parts.Count();
-                rd = UnityEngine.Random.Range(0, cnt);
-                ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).Image, delegate (Sprite sp)
+                count = parts.Count();
+                index = UnityEngine.Random.Range(0, count);
+                ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(index).Image, delegate (Sprite sp)
                 {
                     GameObject go = this.transform.Find("Body/Shirt").gameObject;
                     SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -381,9 +380,9 @@ namespace SynoMex
                 });
 
                 parts = GameEntry.DataTable.GetDataTable<DRParts>().GetDataRows(p => p.PartCategory == DRParts.CustomerPartCategory.Trousers && (p.Sex == 0 || p.Sex == sex) && p.SceneId <= sceneId);
-                cnt = parts.Count();
-                rd = UnityEngine.Random.Range(0, cnt);
-                ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).Image, delegate (Sprite sp)
+                count = parts.Count();
+                index = UnityEngine.Random.Range(0, count);
+                ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(index).Image, delegate (Sprite sp)
                 {
                     GameObject go = this.transform.Find("Body/Trousers").gameObject;
                     SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -391,17 +390,17 @@ namespace SynoMex
                 });
 
 
-                GameObject goA = this.transform.Find("Face/Glasses").gameObject;
-                SpriteRenderer srA = goA.GetComponent<SpriteRenderer>();
+                GameObject glassesObj = this.transform.Find("Face/Glasses").gameObject;
+                SpriteRenderer glassesSr = glassesObj.GetComponent<SpriteRenderer>();
                 // Cleared first, since glasses are only given with 50% chance.
-                srA.sprite = null;
+                glassesSr.sprite = null;
                 val = UnityEngine.Random.Range(0f, 1f);
                 if (val < 0.5f)
                 {
                     parts = GameEntry.DataTable.GetDataTable<DRParts>().GetDataRows(p => p.PartCategory == DRParts.CustomerPartCategory.Glass && (p.Sex == 0 || p.Sex == sex) && p.SceneId <= sceneId);
-                    cnt = parts.Count();
-                    rd = UnityEngine.Random.Range(0, cnt);
-                    ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(rd).Image, (Sprite sp) =>
+                    count = parts.Count();
+                    index = UnityEngine.Random.Range(0, count);
+                    ItemResourceHelper.SharedInstance().LoadCustomerRes(parts.ElementAt(index).Image, (Sprite sp) =>
                     {
                         var go = this.transform.Find("Face/Glasses").gameObject;
                         SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -485,8 +484,8 @@ namespace SynoMex
                     {
                         Animation anim = this.GetComponent<Animation>();
                         anim.PlayQueued(DRCustomer.GetPtAnimation);
-                        pos.x = tagPos;
-                        if (uping)
+                        pos.x = targetPos;
+                        if (movingUp)
                         {
                             pos.y = orgPos.y + 0.1f;
                         }
@@ -499,14 +498,14 @@ namespace SynoMex
                         Vector3 lastPos = Vector3.MoveTowards(transform.position, pos, Speed);
                         transform.position = new Vector3(
                                lastPos.x,
-                               uping ? (transform.position.y + 0.01f) : (transform.position.y - 0.01f),
+                               movingUp ? (transform.position.y + 0.01f) : (transform.position.y - 0.01f),
                                transform.position.z);
                         // Direction flips when y comes within 0.001 of the current bob bound.
                         if (Mathf.Abs(transform.position.y - pos.y) < 0.001f)
                         {
-                            uping = !uping;
+                            movingUp = !movingUp;
                         }
-                        if (Mathf.Abs(transform.position.x - tagPos) < 0.001f)
+                        if (Mathf.Abs(transform.position.x - targetPos) < 0.001f)
                         {
                             ResetGoSeat();
                             //抵达时发出事件
@@ -518,12 +517,12 @@ namespace SynoMex
                     }
                     else
                     {
-                        pos.y = tagPos;
-                        // An arriving VIP moves vertically, and here tagPos is a y coordinate set
+                        pos.y = targetPos;
+                        // An arriving VIP moves vertically, and here targetPos is a y coordinate set
                         // by the caller. This move is scaled by deltaTime at 8 units per second,
                         // unlike the walking move.
                         transform.position = Vector3.MoveTowards(transform.position, pos,8 * Time.deltaTime);
-                        if (Mathf.Abs(transform.position.y - tagPos) < 0.001f)
+                        if (Mathf.Abs(transform.position.y - targetPos) < 0.001f)
                         {
                             ResetGoSeat();
                             //抵达时发出事件
@@ -541,8 +540,8 @@ namespace SynoMex
                         // once.
                         ResetOrder();
                     }
-                    pos.x = tagPos;
-                    if (uping)
+                    pos.x = targetPos;
+                    if (movingUp)
                     {
                         pos.y = orgPos.y + 0.1f;
                     }
@@ -553,13 +552,13 @@ namespace SynoMex
                     Vector3 lastPos = Vector3.MoveTowards(transform.position, pos, Speed);
                     transform.position = new Vector3(
                         lastPos.x,
-                        uping ? (transform.position.y + 0.01f) : (transform.position.y - 0.01f),
+                        movingUp ? (transform.position.y + 0.01f) : (transform.position.y - 0.01f),
                         transform.position.z);
                     if (Mathf.Abs(transform.position.y - pos.y) < 0.001f)
                     {
-                        uping = !uping;
+                        movingUp = !movingUp;
                     }
-                    if (Mathf.Abs(transform.position.x - tagPos) < 0.001f)
+                    if (Mathf.Abs(transform.position.x - targetPos) < 0.001f)
                     {
                         // Also reached on arrival at the exit point. By then setOrderFlag is
                         // already true, so it does nothing.
@@ -591,17 +590,17 @@ namespace SynoMex
         // treats a destroyed burgerPanel as null.
         if (burgerPanel != null)
         {
-            var item = burgerPanel.transform.Find("Canvas/Panel_Demand");
+            var demandPanel = burgerPanel.transform.Find("Canvas/Panel_Demand");
 
             var assetObject = asset as GameObject;
             // One slot per wanted drink. Slot i is ticked when the (i+1)th drink arrives, indexed
             // by gotBurgerCount.
             for (int i = 0; i < WantBurgerCount; i++)
             {
-                GameObject uiEmoticonGameObject = GameObject.Instantiate(assetObject, item);
-                var findItem = uiEmoticonGameObject.transform.Find("Image_Finish");
+                GameObject slot = GameObject.Instantiate(assetObject, demandPanel);
+                var findItem = slot.transform.Find("Image_Finish");
                 findItem.gameObject.SetActive(false);
-                wantBurgerList.Add(uiEmoticonGameObject);
+                wantBurgerList.Add(slot);
             }
         }
     }));
@@ -622,7 +621,7 @@ namespace SynoMex
                     return;
                 }
                 setOrderFlag = true;
-                SpriteRenderer[] spts = this.GetComponentsInChildren<SpriteRenderer>();
+                SpriteRenderer[] renderers = this.GetComponentsInChildren<SpriteRenderer>();
                 if (sortingOrderCnt == 0)
                 {
                     // Non-VIP customers count themselves in OnShow before reaching the seat, so
@@ -630,7 +629,7 @@ namespace SynoMex
                     // once per show, so ResetOrder and OnHide use the same value.
                     sortingOrderCnt = 30 * Global.GetCustomerCount();
                 }
-                foreach (var item in spts)
+                foreach (var item in renderers)
                 {
                     item.sortingOrder += sortingOrderCnt;
                 }
@@ -646,8 +645,8 @@ namespace SynoMex
                     return;
                 }
                 resetOrderFlag = true;
-                SpriteRenderer[] spts = this.GetComponentsInChildren<SpriteRenderer>();
-                foreach (var item in spts)
+                SpriteRenderer[] renderers = this.GetComponentsInChildren<SpriteRenderer>();
+                foreach (var item in renderers)
                 {
                     // Subtracts twice what SetOrder added, so a leaving customer ends up
                     // sortingOrderCnt below its base order and draws behind seated customers.
