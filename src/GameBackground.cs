@@ -31,9 +31,9 @@ namespace SynoMex
         private string WorkTableLockedFormat = "WorkTable_Locked";
         private string WorkTableOpenFormat = "WorkTable_Open";
 
-        private VerticalConveyor m_VerticalConvoyer;
-        private HorizontalConveyor m_HorLeftConvoyer;
-        private HorizontalConveyor m_HorRightConvoyer;
+        private VerticalConveyor m_VerticalConveyor;
+        private HorizontalConveyor m_HorLeftConveyor;
+        private HorizontalConveyor m_HorRightConveyor;
 
         private List<Pair<WorkStation, Bottle>> _bottleList;
 
@@ -160,8 +160,8 @@ namespace SynoMex
         void ResetData()
         {
             customerFlag = -1;
-            int mSceneID = GameEntry.PersistentData.GetCurrentLevel();
-            mScene = GameEntry.DataTable.GetDataTable<DRScene>().GetDataRow(mSceneID);
+            int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+            mScene = GameEntry.DataTable.GetDataTable<DRScene>().GetDataRow(sceneId);
             buttonList = new List<UnityEngine.UI.Button>(6);
             particleList = new List<GameObject>(10);
             touchParticleList = new List<GameObject>(5);
@@ -195,9 +195,9 @@ namespace SynoMex
             }
             if (effect == null)
             {
-                GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_BurgerClear"), new GameFramework.Resource.LoadAssetCallbacks((string a, object b, float c, object d) =>
+                GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_BurgerClear"), new GameFramework.Resource.LoadAssetCallbacks((string assetName, object asset, float duration, object userData) =>
                 {
-                    GameObject prefab = b as GameObject;
+                    GameObject prefab = asset as GameObject;
                     GameObject effect2 = Instantiate(prefab);
                     particleList.Add(effect2);
                     Vector3 pos2 = bottle.transform.position;
@@ -258,9 +258,9 @@ namespace SynoMex
                     touchParticleList.Remove(null);
                     if (effect == null)
                     {
-                        GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_Touch"), new GameFramework.Resource.LoadAssetCallbacks((string a, object b, float c, object d) =>
+                        GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_Touch"), new GameFramework.Resource.LoadAssetCallbacks((string assetName, object asset, float duration, object userData) =>
                         {
-                            GameObject prefab = b as GameObject;
+                            GameObject prefab = asset as GameObject;
                             GameObject effect2 = Instantiate(prefab);
                             touchParticleList.Add(effect2);
                             effect2.transform.SetParent(rootUIObj.transform);
@@ -298,9 +298,9 @@ namespace SynoMex
 
                 if (effect == null)
                 {
-                    GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_Touch_Scene"), new GameFramework.Resource.LoadAssetCallbacks((string a, object b, float c, object d) =>
+                    GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_Touch_Scene"), new GameFramework.Resource.LoadAssetCallbacks((string assetName, object asset, float duration, object userData) =>
                     {
-                        GameObject prefab = b as GameObject;
+                        GameObject prefab = asset as GameObject;
                         GameObject effect2 = Instantiate(prefab);
                         touchSceneParticleList.Add(effect2);
                         // Loaded with a scene-space position taken from the same click, so the
@@ -347,9 +347,9 @@ namespace SynoMex
             {
                 item.StartAdvBurger();
             }
-            m_VerticalConvoyer.StartAdvBurger();
-            m_HorLeftConvoyer.StartAdvBurger();
-            m_HorRightConvoyer.StartAdvBurger();
+            m_VerticalConveyor.StartAdvBurger();
+            m_HorLeftConveyor.StartAdvBurger();
+            m_HorRightConveyor.StartAdvBurger();
         }
 
         private void OnPlateGotTarget(object sender, GameEventArgs e)
@@ -420,9 +420,9 @@ namespace SynoMex
                     item.StopSuperDrink();
                 }
 
-                m_HorLeftConvoyer.AdvBurgerEnd();
-                m_HorRightConvoyer.AdvBurgerEnd();
-                m_VerticalConvoyer.AdvBurgerEnd();
+                m_HorLeftConveyor.AdvBurgerEnd();
+                m_HorRightConveyor.AdvBurgerEnd();
+                m_VerticalConveyor.AdvBurgerEnd();
             }
         }
 
@@ -453,9 +453,9 @@ namespace SynoMex
 
         public void UpdateMainConveyorSpeed()
         {
-            m_VerticalConvoyer.UpdateSpeedAndGap();
-            m_HorLeftConvoyer.UpdateSpeedAndGap();
-            m_HorRightConvoyer.UpdateSpeedAndGap();
+            m_VerticalConveyor.UpdateSpeedAndGap();
+            m_HorLeftConveyor.UpdateSpeedAndGap();
+            m_HorRightConveyor.UpdateSpeedAndGap();
         }
 
         public void UpgradePlayerLevel()
@@ -492,7 +492,7 @@ namespace SynoMex
             }
             else if (childEntity is Tray)
             {
-                m_VerticalConvoyer.AttachTray(childEntity as Tray);
+                m_VerticalConveyor.AttachTray(childEntity as Tray);
             }
             else
             {
@@ -705,9 +705,9 @@ namespace SynoMex
                     {
                         item.VipLeave();
                     }
-                    m_VerticalConvoyer.VipLeave();
-                    m_HorLeftConvoyer.VipLeave();
-                    m_HorRightConvoyer.VipLeave();
+                    m_VerticalConveyor.VipLeave();
+                    m_HorLeftConveyor.VipLeave();
+                    m_HorRightConveyor.VipLeave();
                 }
                 // The leaving customer's entity may already be gone, so it is checked before
                 // hiding.
@@ -738,9 +738,9 @@ namespace SynoMex
                     {
                         item.VipShown(customer.DRCustomer);
                     }
-                    m_VerticalConvoyer.VipShown(customer.DRCustomer);
-                    m_HorLeftConvoyer.VipShown(customer.DRCustomer);
-                    m_HorRightConvoyer.VipShown(customer.DRCustomer);
+                    m_VerticalConveyor.VipShown(customer.DRCustomer);
+                    m_HorLeftConveyor.VipShown(customer.DRCustomer);
+                    m_HorRightConveyor.VipShown(customer.DRCustomer);
                 }
                 for (int i = 0; i < m_WorkStations.Count; i++)
                 {
@@ -789,9 +789,9 @@ namespace SynoMex
             {
                 item.Hide();
             }
-            m_VerticalConvoyer.Hide();
-            m_HorLeftConvoyer.Hide();
-            m_HorRightConvoyer.Hide();
+            m_VerticalConveyor.Hide();
+            m_HorLeftConveyor.Hide();
+            m_HorRightConveyor.Hide();
 
             GameEntry.Event.Unsubscribe(WantQueueEvent.EventId, OnWantQueue);
             GameEntry.Event.Unsubscribe(CustomerReadyEvent.EventId, OnCustomerReady);
@@ -838,17 +838,17 @@ namespace SynoMex
 
         private void InitConveyor()
         {
-            if (m_HorLeftConvoyer != null)
+            if (m_HorLeftConveyor != null)
             {
-                m_HorLeftConvoyer.Show();
+                m_HorLeftConveyor.Show();
             }
-            if (m_HorRightConvoyer != null)
+            if (m_HorRightConveyor != null)
             {
-                m_HorRightConvoyer.Show();
+                m_HorRightConveyor.Show();
             }
-            if (m_VerticalConvoyer != null)
+            if (m_VerticalConveyor != null)
             {
-                m_VerticalConvoyer.Show();
+                m_VerticalConveyor.Show();
             }
             foreach (var item in m_LineConvoyers)
             {
@@ -857,20 +857,20 @@ namespace SynoMex
 
             // This depends on these scene object paths existing. Find returns null and the next
             // line throws if a path is missing.
-            GameObject convoyerObj = GameObject.Find("MainConvoyer/Convoyer_Bottom");
-            GameObject horizontalObj = GameObject.Find("TopSell/Convoyer_Horizontal_Left/Convoyer_Horizontal_Left_Main");
-            GameObject horizontalObj2 = GameObject.Find("TopSell/Convoyer_Horizontal_Right/Convoyer_Horizontal_Right_Main");
+            GameObject conveyorObj = GameObject.Find("MainConvoyer/Convoyer_Bottom");
+            GameObject horizontalLeftObj = GameObject.Find("TopSell/Convoyer_Horizontal_Left/Convoyer_Horizontal_Left_Main");
+            GameObject horizontalRightObj = GameObject.Find("TopSell/Convoyer_Horizontal_Right/Convoyer_Horizontal_Right_Main");
 
-            SpriteRenderer spriteRenderer = horizontalObj.GetComponent<SpriteRenderer>();
-            m_VerticalConvoyer = convoyerObj.GetOrAddComponent<VerticalConveyor>();
-            m_VerticalConvoyer.Direction = ConveyorDirection.DownToUp;
-            m_VerticalConvoyer.ParentEntity = this;
+            SpriteRenderer spriteRenderer = horizontalLeftObj.GetComponent<SpriteRenderer>();
+            m_VerticalConveyor = conveyorObj.GetOrAddComponent<VerticalConveyor>();
+            m_VerticalConveyor.Direction = ConveyorDirection.DownToUp;
+            m_VerticalConveyor.ParentEntity = this;
             // The vertical belt's target is the top edge of the left horizontal belt's sprite,
             // halfway up its height above its centre.
-            m_VerticalConvoyer.TargetPosition = new Vector3(0f, horizontalObj.transform.position.y + spriteRenderer.size.y / 2f, 0f);
+            m_VerticalConveyor.TargetPosition = new Vector3(0f, horizontalLeftObj.transform.position.y + spriteRenderer.size.y / 2f, 0f);
             
-            m_HorLeftConvoyer = horizontalObj.GetOrAddComponent<HorizontalConveyor>();
-            m_HorRightConvoyer = horizontalObj2.GetOrAddComponent<HorizontalConveyor>();
+            m_HorLeftConveyor = horizontalLeftObj.GetOrAddComponent<HorizontalConveyor>();
+            m_HorRightConveyor = horizontalRightObj.GetOrAddComponent<HorizontalConveyor>();
         }
 
 
@@ -1013,7 +1013,7 @@ namespace SynoMex
             Tray tray = sender as Tray;
             if (tray.Bottle == null)
             {
-                m_VerticalConvoyer.HideTray(tray);
+                m_VerticalConveyor.HideTray(tray);
                 return;
             }
 
@@ -1023,13 +1023,13 @@ namespace SynoMex
             // slot 3, which may hold nobody.
             if (index < 3)
             {
-                m_HorLeftConvoyer.PutBottleOnConveyor(tray.Bottle);
+                m_HorLeftConveyor.PutBottleOnConveyor(tray.Bottle);
             }
             else if (index == 3)
             {
                 ShowBurgerOutEffect(tray.Bottle);
                 GameEntry.Entity.HideEntity(tray.Bottle.Id);
-                Person p = null;
+                Person person = null;
                 int plateIndex = 0;
                 if (Global.InChallenge)
                 {
@@ -1037,7 +1037,7 @@ namespace SynoMex
                     {
                         if (item.Value.IsBoss())
                         {
-                            p = item.Value;
+                            person = item.Value;
                             plateIndex = item.Key;
                             break;
                         }
@@ -1047,12 +1047,12 @@ namespace SynoMex
                 {
                     // Outside a challenge, slot 3 may already be empty: a VIP that got enough
                     // has left, and the bottle is then only hidden.
-                    m_Persons.TryGetValue(tray.Bottle.CustomerIndex, out p);
+                    m_Persons.TryGetValue(tray.Bottle.CustomerIndex, out person);
                     plateIndex = tray.Bottle.CustomerIndex;
                 }
-                if (p != null)
+                if (person != null)
                 {
-                    p.GotABottle(tray.Bottle.Drink, tray.Bottle.IsGolden);
+                    person.GotABottle(tray.Bottle.Drink, tray.Bottle.IsGolden);
                     if (tray.Bottle.Drink.IsSuperDrink == 1)
                     {
                         _superDrinkCounter++;
@@ -1061,11 +1061,11 @@ namespace SynoMex
                     burgerCheckoutEvent.IsGolden = tray.Bottle.IsGolden;
                     burgerCheckoutEvent.Drink = tray.Bottle.Drink;
                     GameEntry.Event.Fire(this, burgerCheckoutEvent);
-                    if (p.GotEnough())
+                    if (person.GotEnough())
                     {
                         if (!Global.InChallenge)
                         {
-                            CustomerLeave(p);
+                            CustomerLeave(person);
                         }
                         else
                         {
@@ -1077,10 +1077,10 @@ namespace SynoMex
             }
             else if(index > 3)
             {
-                m_HorRightConvoyer.PutBottleOnConveyor(tray.Bottle);
+                m_HorRightConveyor.PutBottleOnConveyor(tray.Bottle);
             }
             // The tray is always released, whichever way its bottle went.
-            m_VerticalConvoyer.HideTray(tray);
+            m_VerticalConveyor.HideTray(tray);
         }
 
         protected void AttachToTray()
@@ -1092,7 +1092,7 @@ namespace SynoMex
             int index = 0;
             foreach (Pair<WorkStation, Bottle> pair in _bottleList)
             {
-                bool res = m_VerticalConvoyer.QueueBottle(pair.First, pair.Second);
+                bool res = m_VerticalConveyor.QueueBottle(pair.First, pair.Second);
                 if (res)
                 {
                     removeList.Add(pair);
