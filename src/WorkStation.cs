@@ -142,9 +142,9 @@ namespace SynoMex
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_LevelUp"), typeof(GameObject), new LoadAssetCallbacks(
                 (assetName, asset, duration, userData) =>
                 {
-                    GameObject EffectTemplate = asset as GameObject;
-                    GameObject recommendEfect = GameObject.Instantiate(EffectTemplate);
-                    _pLevelUp = recommendEfect.GetComponent<ParticleSystem>();
+                    GameObject effectTemplate = asset as GameObject;
+                    GameObject levelUpEffect = GameObject.Instantiate(effectTemplate);
+                    _pLevelUp = levelUpEffect.GetComponent<ParticleSystem>();
                     _pLevelUp.transform.parent = LevelUpButton.transform;
                     _pLevelUp.transform.localPosition = Vector3.zero;
                     _pLevelUp.transform.localScale = Vector3.one;
@@ -177,8 +177,8 @@ namespace SynoMex
                 // With too few coins the tap only plays sound and effects, and nothing is charged.
                 if (curSavedCoinCount >= curDrinkUpgradeCost)
                 {
-                    DOTweenAnimation tween1 = LevelText.GetComponent<DOTweenAnimation>();
-                    tween1.DORestartById("LevelUp");
+                    DOTweenAnimation levelTween = LevelText.GetComponent<DOTweenAnimation>();
+                    levelTween.DORestartById("LevelUp");
                     GameEntry.PersistentData.SetCoinCount(curSavedCoinCount - curDrinkUpgradeCost);
 
                     int lv = curSavedLevel + 1;
@@ -498,8 +498,8 @@ namespace SynoMex
                     var lv = GameEntry.PersistentData.GetPlayerLevel();
                     UnlockPanel.SetActive(lv >= Drink.PlayerLevel);
 
-                    string priceStr = LocalizeFormatHelper.GetLocalizedString("WorkTable_Locked");
-                    UnlockLevelText.text = LocalizeFormatHelper.FormatValue(priceStr, Drink.PlayerLevel);
+                    string lockedFormat = LocalizeFormatHelper.GetLocalizedString("WorkTable_Locked");
+                    UnlockLevelText.text = LocalizeFormatHelper.FormatValue(lockedFormat, Drink.PlayerLevel);
                 }
 
             }
@@ -507,15 +507,15 @@ namespace SynoMex
 
         public void UpdateLevelUpBoard()
         {
-            BigInteger curSavedCoinCt = GameEntry.PersistentData.GetCoinCount();
+            BigInteger curSavedCoinCount = GameEntry.PersistentData.GetCoinCount();
             int curSavedLevel = GameEntry.PersistentData.GetDrinkLevel(DrinkId);
             BigInteger curDrinkUpgradeCost = Drink.UpgradeCost[curSavedLevel - 1];
             // Shows the no-coin panel whenever the cost exceeds the coins held. The button is only
             // toggled below max level.
-            UpgradeNoCoinPanel.SetActive(curDrinkUpgradeCost > curSavedCoinCt);
+            UpgradeNoCoinPanel.SetActive(curDrinkUpgradeCost > curSavedCoinCount);
             if (curSavedLevel < Drink.MaxLevel)
             {
-                LevelUpButton.interactable = (curSavedCoinCt >= curDrinkUpgradeCost);
+                LevelUpButton.interactable = (curSavedCoinCount >= curDrinkUpgradeCost);
             }
         }
 
@@ -524,8 +524,8 @@ namespace SynoMex
             if (UnlockLevelText != null)
             {
 
-                string priceStr = LocalizeFormatHelper.GetLocalizedString("WorkTable_Locked");
-                UnlockLevelText.text = LocalizeFormatHelper.FormatValue(priceStr, Drink.PlayerLevel);
+                string lockedFormat = LocalizeFormatHelper.GetLocalizedString("WorkTable_Locked");
+                UnlockLevelText.text = LocalizeFormatHelper.FormatValue(lockedFormat, Drink.PlayerLevel);
             }
 
 
@@ -659,8 +659,8 @@ namespace SynoMex
             else
             {
                 float ratio = BurgerUtility.GoldenBurgerRatio();
-                var f_s = UnityEngine.Random.Range(0f, 1f);
-                if (f_s <= ratio)
+                var roll = UnityEngine.Random.Range(0f, 1f);
+                if (roll <= ratio)
                 {
                     golden = true;
                 }
@@ -761,8 +761,8 @@ namespace SynoMex
 
         private void OnBottleInPlace(object sender, GameEventArgs args)
         {
-            LineConveyor ctrl = sender as LineConveyor;
-            if (ctrl == Conveyor)
+            LineConveyor conveyor = sender as LineConveyor;
+            if (conveyor == Conveyor)
             {
                 BottleInPlaceEvent evt = args as BottleInPlaceEvent;
                 _bottle = evt.Bottle;
@@ -771,9 +771,9 @@ namespace SynoMex
 
         private void OnBottleFilled(object sender, GameEventArgs args)
         {
-            Bottle b = sender as Bottle;
+            Bottle bottle = sender as Bottle;
             // The event is fired by every bottle, so only the one at this station is handled.
-            if (b != null && _bottle != null && b.Id == _bottle.Id)
+            if (bottle != null && _bottle != null && bottle.Id == _bottle.Id)
             {
                 // Clearing filling and collapsing the fluid stream lets the next bottle trigger
                 // StartFillCo.
@@ -783,8 +783,8 @@ namespace SynoMex
                 sz.y = 0;
                 sr.size = sz;
 
-                var liftOff = LeakPort.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Leak_Out");
-                liftOff.DORestartById("Leak_Out");
+                var leakTween = LeakPort.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Leak_Out");
+                leakTween.DORestartById("Leak_Out");
 
                 DOTweenAnimation tween = ImgDrinkMake.GetComponent<DOTweenAnimation>();
                 tween.DORestartById("Drink_Make");
@@ -879,8 +879,8 @@ namespace SynoMex
             burgerMaking = true;
             // Waits a number of frames before serving. It is 5 frames when someone is queued and
             // 60 otherwise, though Update only starts this coroutine while the list is non-empty.
-            int flag = personList.Count > 0 ? 5 : 60;
-            for(int i = 0; i < flag; ++i) {
+            int waitFrames = personList.Count > 0 ? 5 : 60;
+            for(int i = 0; i < waitFrames; ++i) {
                 yield return i;
             }
 
@@ -897,8 +897,8 @@ namespace SynoMex
 
         IEnumerator StartFillCo(float duration)
         {
-             var liftOff = LeakPort.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Leak_In");
-            liftOff.DORestartById("Leak_In");
+             var leakTween = LeakPort.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Leak_In");
+            leakTween.DORestartById("Leak_In");
 
             SpriteRenderer sr = Fluid.GetComponent<SpriteRenderer>();
             Vector2 sz = sr.size;
@@ -910,8 +910,7 @@ namespace SynoMex
             while (time < duration)
             {
                 time += Time.deltaTime;
-                float lerp = Mathf.Lerp(0, 0.7f, (time / duration));
-                sz.y = lerp;
+                sz.y = Mathf.Lerp(0, 0.7f, (time / duration));
                 sr.size = sz;
                 yield return new WaitForEndOfFrame();
             }
