@@ -90,17 +90,17 @@ namespace SynoMex
                 sdkManager.SendEvent(SDKStatisticsEventType.OfflineReward);
                 // Cap in seconds: the table value is minutes, so "Offline_Reward" of 120 gives
                 // 7200; the fallback is one hour.
-                int gain = 3600;
-                DRParam gainMaxParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Offline_Reward");
-                if (gainMaxParam != null)
+                int maxSeconds = 3600;
+                DRParam param = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Offline_Reward");
+                if (param != null)
                 {
-                    gain = int.Parse(gainMaxParam.Value) * 60;
+                    maxSeconds = int.Parse(param.Value) * 60;
                 }
                 // Time past the cap earns nothing, so the result never exceeds one full cap's
                 // worth.
-                if (interval >= gain)
+                if (interval >= maxSeconds)
                 {
-                    interval = gain;
+                    interval = maxSeconds;
                 }
                 int playerLevel = GameEntry.PersistentData.GetPlayerLevel();
                 // Level 0 has no level row to read, so it earns nothing.
@@ -109,18 +109,17 @@ namespace SynoMex
                     return 0;
                 }
                 DRPlayerLevel curLevelData = GameEntry.DataTable.GetDataTable<DRPlayerLevel>().GetDataRow(p => p.Id == playerLevel);
-                int shouldCho = 1;
+                int nightMultiple = 1;
                 // When the duty flag is on, the night multiple from the table scales the payout.
                 if (GameEntry.PersistentData.GetDutyFlag())
                 {
-                    gainMaxParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_Manager_Night_Multiple");
-                    shouldCho = gainMaxParam != null ? int.Parse(gainMaxParam.Value) : 1;
+                    param = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_Manager_Night_Multiple");
+                    nightMultiple = param != null ? int.Parse(param.Value) : 1;
                 }
-                // Cap-relative rate: with gain 3600, interval 1800, OfflineReward 1000, shouldCho
-                // 2 and superRatio 1, the result is 1800*1000*2*1/3600 = 1000. The product is
+                // Cap-relative rate: with maxSeconds 3600, interval 1800, OfflineReward 1000,
+                // nightMultiple 2 and superRatio 1, the result is 1800*1000*2*1/3600 = 1000. The product is
                 // formed before the division, so integer truncation happens once.
-                BigInteger res = (BigInteger)interval * curLevelData.OfflineReward * shouldCho * superRatio / gain;
-                return res;
+                return (BigInteger)interval * curLevelData.OfflineReward * nightMultiple * superRatio / maxSeconds;
             }
             return 0;
         }
@@ -139,10 +138,10 @@ namespace SynoMex
                     return float.Parse(factorParam.Value, CultureInfo.InvariantCulture);
                 return 1f;
             }
-            int SceneId = GameEntry.PersistentData.GetCurrentLevel();
-            DRPriceUpgrade upgrde = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p => p.Level == level && p.SceneId == SceneId);
-            if (upgrde != null)
-                return upgrde.PriceFactor;
+            int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+            DRPriceUpgrade upgrade = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p => p.Level == level && p.SceneId == sceneId);
+            if (upgrade != null)
+                return upgrade.PriceFactor;
             return 1f;
         }
 
@@ -162,10 +161,10 @@ namespace SynoMex
                 }
                 return 0.1f;
             }
-            int SceneId = GameEntry.PersistentData.GetCurrentLevel();
-            DRPriceUpgrade upgrde = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p => p.Level == level && p.SceneId == SceneId);
-            if (upgrde != null)
-                return upgrde.GoldenBurger;
+            int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+            DRPriceUpgrade upgrade = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p => p.Level == level && p.SceneId == sceneId);
+            if (upgrade != null)
+                return upgrade.GoldenBurger;
             return 0.1f;
         }
 
@@ -194,10 +193,10 @@ namespace SynoMex
             }
             else
             {
-                int SceneId = GameEntry.PersistentData.GetCurrentLevel();
-                var upgrde = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p => p.SceneId == SceneId && p.Level == level);
-                if (upgrde != null)
-                    multiple = upgrde.ConveyorSpeedFactor;
+                int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+                var upgrade = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p => p.SceneId == sceneId && p.Level == level);
+                if (upgrade != null)
+                    multiple = upgrade.ConveyorSpeedFactor;
             }
             return speed * multiple;
         }
@@ -208,31 +207,31 @@ namespace SynoMex
         /// </summary>
         public static float BurgerGap()
         {
-            float speed = 25f;
-            DRParam speedParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Conveyer_Spacing");
-            if (speedParam != null)
+            float spacing = 25f;
+            DRParam spacingParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Conveyer_Spacing");
+            if (spacingParam != null)
             {
-                speed = float.Parse(speedParam.Value, CultureInfo.InvariantCulture);
+                spacing = float.Parse(spacingParam.Value, CultureInfo.InvariantCulture);
             }
 
             int level = GameEntry.PersistentData.GetSpeedLevel(0);
             float multiple = 10;
             if (level == 0)
             {
-                speedParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Speed_Spacing");
-                if (speedParam != null)
+                spacingParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Speed_Spacing");
+                if (spacingParam != null)
                 {
-                    multiple = float.Parse(speedParam.Value, CultureInfo.InvariantCulture);
+                    multiple = float.Parse(spacingParam.Value, CultureInfo.InvariantCulture);
                 }
             }
             else
             {
-                int SceneId = GameEntry.PersistentData.GetCurrentLevel();
-                var upgrde = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p => p.SceneId == SceneId && p.Level == level);
-                if (upgrde != null)
-                    multiple = upgrde.BurgerSpaceFactor;
+                int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+                var upgrade = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p => p.SceneId == sceneId && p.Level == level);
+                if (upgrade != null)
+                    multiple = upgrade.BurgerSpaceFactor;
             }
-            return speed * multiple;
+            return spacing * multiple;
         }
 
         /// <summary>
@@ -250,23 +249,23 @@ namespace SynoMex
             }
             else
             {
-                int SceneId = GameEntry.PersistentData.GetCurrentLevel();
-                var upgrde = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p => p.SceneId == SceneId && p.Level == level);
-                if (upgrde != null)
-                    ratio = upgrde.IdleCustomerFactor;
+                int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+                var upgrade = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p => p.SceneId == sceneId && p.Level == level);
+                if (upgrade != null)
+                    ratio = upgrade.IdleCustomerFactor;
             }
             return ratio;
         }
 
         /// <summary>
         /// Branches on player level rather than customer upgrade level; at player level above 0 the
-        /// row is looked up with clevel, which may be 0.
+        /// row is looked up with the customer level, which may be 0.
         /// </summary>
         public static int MaxCustomerNumber()
         {
             int customerNum = 3;
             int playerLevel = GameEntry.PersistentData.GetPlayerLevel();
-            int clevel = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
+            int customerLevel = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
             if (playerLevel == 0)
             {
                 DRParam customerNumParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Customer_Number");
@@ -275,10 +274,10 @@ namespace SynoMex
             }
             else
             {
-                int SceneId = GameEntry.PersistentData.GetCurrentLevel();
-                var upgrde = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p => p.SceneId == SceneId && p.Level == clevel);
-                if (upgrde != null)
-                    customerNum = upgrde.CustomerSpace;
+                int sceneId = GameEntry.PersistentData.GetCurrentLevel();
+                var upgrade = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p => p.SceneId == sceneId && p.Level == customerLevel);
+                if (upgrade != null)
+                    customerNum = upgrade.CustomerSpace;
             }
             return customerNum;
         }
@@ -312,8 +311,7 @@ namespace SynoMex
 
                 // Digits beyond the thousandths are dropped by the int cast.
                 int ratio = (int)(goldenTimes * 1000);
-                BigInteger number = ratio * drink.DrinkPrice() * CoinTimes * LobbyFactor * AdEarning / 1000;
-                return number;
+                return ratio * drink.DrinkPrice() * CoinTimes * LobbyFactor * AdEarning / 1000;
             }
             return drink.DrinkPrice() * CoinTimes * LobbyFactor * AdEarning;
         }
