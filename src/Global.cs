@@ -129,12 +129,12 @@ namespace SynoMex
             }
             //参数控制
             //等级
-            DRParam leverParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "FreshGift_Show_Level");
+            DRParam giftParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "FreshGift_Show_Level");
             // Both gift parameters are parsed without a null check, so these rows must exist.
-            int freshGiftLevel = int.Parse(leverParam.Value);
+            int freshGiftLevel = int.Parse(giftParam.Value);
             //概率
-            leverParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "FreshGift_Show_Ratio");
-            float ShowRatio = float.Parse(leverParam.Value, CultureInfo.InvariantCulture);
+            giftParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "FreshGift_Show_Ratio");
+            float ShowRatio = float.Parse(giftParam.Value, CultureInfo.InvariantCulture);
 
             //如果当前等级大于参数等级
             if (GameEntry.PersistentData.GetPlayerLevel() > freshGiftLevel)
@@ -178,7 +178,7 @@ namespace SynoMex
         {
             DRDrink[] normalDrinks = GameEntry.DataTable.GetDataTable<DRDrink>().GetDataRows(p => p.SceneId == sceneId && p.IsSuperDrink == 0);
 
-            int totalPercent = 0;
+            int starCount = 0;
             int unlockCount = 0;
             foreach (var drink in normalDrinks)
             {
@@ -196,14 +196,14 @@ namespace SynoMex
                 {
                     if (material[i].Level <= curLevel)
                     {
-                        totalPercent += (i + 1);
+                        starCount += (i + 1);
                         break;
                     }
                 }
 
                 unlockCount++;
             }
-            return totalPercent;
+            return starCount;
         }
 
         public static bool RestartFlag { get; private set; }
