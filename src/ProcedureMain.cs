@@ -97,7 +97,7 @@ public class ProcedureMain : ProcedureBase {
         //处理score
         GameEntry.PersistentData.SetScore(score + addedCoins);
         //音效
-        GameEntry.Sound.PlaySound(2);
+        GameEntry.Sound.PlaySound(Constant.Sound.GotCoin);
         //存储
         GameEntry.PersistentData.SetCoinCount(cashCoin);
         // The main form may not be open yet, because uiGameId stays -1 until OpenUIForm returns a
@@ -221,9 +221,8 @@ public class ProcedureMain : ProcedureBase {
             case CommonEventType.GotLevelBonus: {
                 UpdateWorkstationBoard();
                 GetGameForm().UpdateScoreAndCoins();
-                object extraData = evt.ExtraData;
                 //是否已经领取过等级奖励,该奖励可以领取多次
-                bool sceneHadClaimedCash = (bool)extraData;
+                bool sceneHadClaimedCash = (bool)evt.ExtraData;
                 if (!sceneHadClaimedCash) {
                     mBackground.ShowInterstitialAd(true, 0);
                 }
@@ -403,16 +402,16 @@ public class ProcedureMain : ProcedureBase {
         ArrayList res = new ArrayList(6);
         var allLevels = GameEntry.DataTable.GetDataTable<DRScene>()
             .GetDataRows(p => p.Id!=1);
-        var unlcokedLevels = GameEntry.PersistentData.GetUnlockLevels();
+        var unlockedLevels = GameEntry.PersistentData.GetUnlockLevels();
         var playerLevel = GameEntry.PersistentData.GetPlayerLevel();
         // When every candidate is unlocked (the unlocked list also holds scene 1), the list comes
         // back empty.
-        if (allLevels.Length + 1 == unlcokedLevels.Length) {
+        if (allLevels.Length + 1 == unlockedLevels.Length) {
             return res;
         }
         //检查是否可以观看视频解锁
         foreach (var level in allLevels) {
-            if (unlcokedLevels.Contains(level.Id))continue;
+            if (unlockedLevels.Contains(level.Id))continue;
             if (playerLevel>=level.AdUnlockLevel
                 && !GameEntry.PersistentData.CanUnlcokByAdFlag(level.Id)) {
                 res.Add(level.Id);
@@ -426,14 +425,14 @@ public class ProcedureMain : ProcedureBase {
         ArrayList res = new ArrayList(6);
         var allLevels = GameEntry.DataTable.GetDataTable<DRScene>()
             .GetDataRows(p => p.Id!=1);
-        var unlcokedLevels = GameEntry.PersistentData.GetUnlockLevels();
+        var unlockedLevels = GameEntry.PersistentData.GetUnlockLevels();
         var playerLevel = GameEntry.PersistentData.GetPlayerLevel();
-        if (allLevels.Length + 1 == unlcokedLevels.Length) {
+        if (allLevels.Length + 1 == unlockedLevels.Length) {
             return res;
         }
         //检查是否钻石达到解锁要求
         foreach (var level in allLevels) {
-            if (unlcokedLevels.Contains(level.Id))continue;
+            if (unlockedLevels.Contains(level.Id))continue;
             if (playerLevel>=level.DiamondUnlockLevel&&
                 !GameEntry.PersistentData.CanUnlockByDiamondFlag(level.Id)) {
                 res.Add(level.Id);
@@ -444,7 +443,7 @@ public class ProcedureMain : ProcedureBase {
     }
 
     private bool HasAnyTreasureReward() {
-        bool hasTresureRward = false;
+        bool hasTreasureReward = false;
         var unlockedScenes = GameEntry.PersistentData.GetUnlockLevels();
         foreach (var sceneId in unlockedScenes) {
             var starCount = Global.StarCount(sceneId);
@@ -476,7 +475,7 @@ public class ProcedureMain : ProcedureBase {
             }
         }
 
-        return hasTresureRward;
+        return hasTreasureReward;
     }
 
     private void ShowMainForm() {
@@ -497,8 +496,8 @@ public class ProcedureMain : ProcedureBase {
         // the new entity. The challenge flag follows the background that is shown.
         Global.InChallenge = startChallenge;
         bgEntityId = GameEntry.Entity.GenerateSerialId();
-        var buildings = GameEntry.DataTable.GetDataTable<DRScene>();
-        var row = buildings.GetDataRow(GameEntry.PersistentData.GetCurrentLevel());
+        var scenes = GameEntry.DataTable.GetDataTable<DRScene>();
+        var row = scenes.GetDataRow(GameEntry.PersistentData.GetCurrentLevel());
         GameBackgroundData gameBackgroundData = new GameBackgroundData(bgEntityId, row.BackgroundId, 2f)
         {
             Position=new UnityEngine.Vector3(0,0,3)
