@@ -19,12 +19,12 @@ namespace SynoMex
         private const string kCoinCount = "CoinCount";
         private const string kDiamondCount = "DiamondCount";
         private const string kHamburgCountInLevelFormat = "HamburgCountInLevel_{0}";
-        private const string kLevePointsFormat = "Level_{0}_Points";
+        private const string kLevelPointsFormat = "Level_{0}_Points";
         private const string kTargetStateFormat = "Level_{0}_Target_{1}_State";
         private const string kCurrentLevel = "CurrentLevel";
         private const string kDecorationInLevelFormat = "Decoration_{0}_InLevel_{1}";
         private const string kUsedDecorationFormat = "UsedDecoration_{0}";
-        private const string kDecorationForamt = "Decoration_{0}";
+        private const string kDecorationFormat = "Decoration_{0}";
         private const string kLevelHighestScore = "Level_{0}_Highest_Score";
         private const string kHamburgTopInLevelFormat = "HamburgTopInLevel_{0}";
         private const string kUsedHamburgTop = "UseHamburgTop";
@@ -428,19 +428,19 @@ namespace SynoMex
 
         public int GetMaxUnlockLevelId()
         {
-            var dt = GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows();
+            var scenes = GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows();
 
             int levelId = 0;
             // Scans from the last row backwards and stops at the first unlocked one, so the result
             // is the unlocked level with the highest table position, not a check that all earlier
             // levels are open. Returns 0 if none are unlocked, which cannot happen while a row
             // with id 1 exists.
-            for (int i = dt.Length - 1; i >= 0; i--)
+            for (int i = scenes.Length - 1; i >= 0; i--)
             {
-                bool isLock = GetLevelLockState(dt[i].Id);
+                bool isLock = GetLevelLockState(scenes[i].Id);
                 if (!isLock)
                 {
-                    levelId = dt[i].Id;
+                    levelId = scenes[i].Id;
                     break;
                 }
             }
@@ -486,8 +486,8 @@ namespace SynoMex
             {
                 if (drResource != null)
                 {
-                    string[] ss = drResource.Value.Split(',');
-                    return int.Parse(ss[0]);
+                    string[] amounts = drResource.Value.Split(',');
+                    return int.Parse(amounts[0]);
                 }
                 return 0;
             }
@@ -548,8 +548,8 @@ namespace SynoMex
                 var drResource = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Defalut_Resource");
                 if (drResource != null)
                 {
-                    string[] ss = drResource.Value.Split(',');
-                    return int.Parse(ss[1]);
+                    string[] amounts = drResource.Value.Split(',');
+                    return int.Parse(amounts[1]);
                 }
             }
 
@@ -583,7 +583,7 @@ namespace SynoMex
         /// <returns></returns>
         public int GetLevelPoints(int levelId)
         {
-            var key = string.Format(kLevePointsFormat, levelId);
+            var key = string.Format(kLevelPointsFormat, levelId);
             return GetIntValue(key, 0);
         }
 
@@ -594,7 +594,7 @@ namespace SynoMex
         /// <param name="points"></param>
         public void SetLevelPoints(int levelId, int points)
         {
-            var key = string.Format(kLevePointsFormat, levelId);
+            var key = string.Format(kLevelPointsFormat, levelId);
             SetIntValue(key, points);
         }
 
@@ -655,18 +655,18 @@ namespace SynoMex
         /// <param name="decorationId"></param>
         public bool GetDecorationLockState(int decorationId, bool defaultValue = true)
         {
-            var key = string.Format(kDecorationForamt, decorationId);
+            var key = string.Format(kDecorationFormat, decorationId);
             return GetBoolValue(key, defaultValue);
         }
 
         /// <summary>
         /// 设置装饰锁定状态
         /// </summary>
-        /// <param name="materialId"></param>
+        /// <param name="decorationId"></param>
         /// <param name="value"></param>
-        public void SetDecorationLockState(int materialId, bool value)
+        public void SetDecorationLockState(int decorationId, bool value)
         {
-            var key = string.Format(kDecorationForamt, materialId);
+            var key = string.Format(kDecorationFormat, decorationId);
             SetBoolValue(key, value);
         }
 
@@ -1208,11 +1208,11 @@ namespace SynoMex
             {
                 // Stored as "count,yyyy/MM/dd"; a count from an earlier day reads as 0, so
                 // purchases reset daily.
-                string[] splt = timeAndCount.Split(',');
+                string[] parts = timeAndCount.Split(',');
                 string now = System.DateTime.Now.ToString("yyyy/MM/dd");
-                if (now == splt[1])
+                if (now == parts[1])
                 {
-                    return int.Parse(splt[0]);
+                    return int.Parse(parts[0]);
                 }
 
                 return 0;
@@ -1226,14 +1226,14 @@ namespace SynoMex
         {
             int times = GetBuyCoinsTimes(high);
             // Count and date are written together, so the first purchase on a new day stores 1.
-            string now = string.Format("{0},{1}", times + 1, System.DateTime.Now.ToString("yyyy/MM/dd"));
+            string record = string.Format("{0},{1}", times + 1, System.DateTime.Now.ToString("yyyy/MM/dd"));
             if (high)
             {
-                SetStringValue("BuyCoinsTimes_High", now);
+                SetStringValue("BuyCoinsTimes_High", record);
             }
             else
             {
-                SetStringValue("BuyCoinsTimes_Low", now);
+                SetStringValue("BuyCoinsTimes_Low", record);
             }
         }
 
@@ -1254,7 +1254,7 @@ namespace SynoMex
             SetBoolValue(key, true);
         }
 
-        public bool CanUnlcokByAdFlag(int sceneId)
+        public bool CanUnlockByAdFlag(int sceneId)
         {
             string key = string.Format("KnowCanUnlockByAd_{0}", sceneId);
             return GetBoolValue(key);

@@ -413,7 +413,7 @@ public class ProcedureMain : ProcedureBase {
         foreach (var level in allLevels) {
             if (unlockedLevels.Contains(level.Id))continue;
             if (playerLevel>=level.AdUnlockLevel
-                && !GameEntry.PersistentData.CanUnlcokByAdFlag(level.Id)) {
+                && !GameEntry.PersistentData.CanUnlockByAdFlag(level.Id)) {
                 res.Add(level.Id);
             }
         }
