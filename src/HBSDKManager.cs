@@ -261,10 +261,10 @@ namespace SynoMex
         }
 
         /// <summary>
-        /// Players at level 3 or below get no free push task. The native side receives t as its
-        /// decimal string.
+        /// Players at level 3 or below get no free push task. The native side receives the delay
+        /// as its decimal string.
         /// </summary>
-        public void SetupFreePushTask(long t)
+        public void SetupFreePushTask(long delayMilliseconds)
         {
             var level = GameEntry.PersistentData.GetPlayerLevel();
             if (level <= 3)
@@ -272,7 +272,7 @@ namespace SynoMex
             AndroidJavaObject jo = GetJavaObject();
             if (jo != null)
             {
-                jo.Call("SetupFreePushTask", t.ToString());
+                jo.Call("SetupFreePushTask", delayMilliseconds.ToString());
             }
         }
 
@@ -405,7 +405,7 @@ namespace SynoMex
             return new Pair<string, string>("Task", JsonUtility.ToJson(Task));
         }
         
-        public Pair<string, string> GetBurgerMaxRewardParams()
+        public Pair<string, string> GetTreasureRewardParams()
         {
             return new Pair<string, string>("TreasureReward", JsonUtility.ToJson(TreasureReward));
         }
@@ -516,7 +516,7 @@ namespace SynoMex
                     param = GetTaskParams();
                     break;
                 case SDKStatisticsEventType.TreasureReward:
-                    param = GetBurgerMaxRewardParams();
+                    param = GetTreasureRewardParams();
                     break;
                 case SDKStatisticsEventType.NewGift:
                     param = GetNewGiftParams();
