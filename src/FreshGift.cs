@@ -30,8 +30,8 @@ namespace SynoMex
         protected override void OnOpen(object userData)
         {
             base.OnOpen(userData);
-            var Ani1 = GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_In");
-            Ani1.DOPlayById("Shadow_In");
+            var shadowIn = GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_In");
+            shadowIn.DOPlayById("Shadow_In");
             manager = Global.SDKManager.GetComponent<HBSDKManager>();
             this.CloseButton.onClick.RemoveAllListeners();
             this.CloseButton.onClick.AddListener(() =>
@@ -135,24 +135,24 @@ namespace SynoMex
 
         private void AnimateClose()
         {
-            var Ani = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_Out");
-            var Ani1 = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_Out");
+            var frameOut = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_Out");
+            var shadowOut = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_Out");
 
 
-            Ani1.tween.OnComplete(() =>
+            shadowOut.tween.OnComplete(() =>
             {
                 Close();
             });
 
-            Ani.DOPlayById("Frame_Out");
+            frameOut.DOPlayById("Frame_Out");
         }
         protected override void OnClose(object userData)
         {
             base.OnClose(userData);
-            DOTweenAnimation[] ALL_ANI = GetComponentsInChildren<DOTweenAnimation>();
-            foreach (var A in ALL_ANI)
+            DOTweenAnimation[] animations = GetComponentsInChildren<DOTweenAnimation>();
+            foreach (var animation in animations)
             {
-                A.DORewind();
+                animation.DORewind();
             }
             GameEntry.Event.Unsubscribe(ProductBoughtArgs.EventId, OnBoughtEvent);
         }
