@@ -18,12 +18,12 @@ namespace SynoMex
             // Note: when a match is found, T is added to it if absent; default (null) is returned
             // only when no name matches.
             T result = default;
-            var subTransls = parent.GetComponentsInChildren<Transform>(true);
-            foreach (var subTransl in subTransls)
+            var childTransforms = parent.GetComponentsInChildren<Transform>(true);
+            foreach (var childTransform in childTransforms)
             {
-                if(subTransl.name == name)
+                if(childTransform.name == name)
                 {
-                    result = subTransl.gameObject.GetOrAddComponent<T>();
+                    result = childTransform.gameObject.GetOrAddComponent<T>();
                     break;
                 }
             }
