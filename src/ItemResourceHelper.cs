@@ -142,10 +142,9 @@ namespace SynoMex
             else
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("Drink_Point"),
-                    new LoadAssetCallbacks((a, b, c, d) =>
+                    new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                     {
-                        GameObject go = b as GameObject;
-                        CachedBurgerPoint = go;
+                        CachedBurgerPoint = asset as GameObject;
                         callback.Invoke(CachedBurgerPoint);
                     }));
             }
