@@ -36,7 +36,7 @@ namespace SynoMex
 
             // The asset path comes from AssetUtility using the name, and the load uses priority
             // 100, the same as dictionaries.
-            configComponent.LoadConfig(configName, AssetUtility.GetConfigAsset(configName), 100, userData);
+            configComponent.LoadConfig(configName, AssetUtility.GetConfigAsset(configName), Constant.AssetPriority.ConfigAsset, userData);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace SynoMex
 
             // Loads with priority 100, the same as configs, from the path AssetUtility builds from
             // the name.
-            localizationComponent.LoadDictionary(dictionaryName, AssetUtility.GetDictionaryAsset(dictionaryName), 100, userData);
+            localizationComponent.LoadDictionary(dictionaryName, AssetUtility.GetDictionaryAsset(dictionaryName), Constant.AssetPriority.DictionaryAsset, userData);
         }
     }
 }
