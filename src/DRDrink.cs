@@ -198,9 +198,9 @@ namespace SynoMex
         {
             BigInteger addPrice = 0;
             int drinklevel = GameEntry.PersistentData.GetDrinkLevel(Id);
-            foreach (var item in MaterailIds)
+            foreach (var materialId in MaterailIds)
             {
-                DRDrinkLevelup drinklevelup = GameEntry.DataTable.GetDataTable<DRDrinkLevelup>().GetDataRow(p => p.Id == item);
+                DRDrinkLevelup drinklevelup = GameEntry.DataTable.GetDataTable<DRDrinkLevelup>().GetDataRow(p => p.Id == materialId);
                 if (drinklevelup.Price > 0 && drinklevelup.Level <= drinklevel)
                 {
                     addPrice += drinklevelup.Price;
@@ -215,10 +215,10 @@ namespace SynoMex
             float percentage = BurgerUtility.BurgerPriceFactor();
 
             BigInteger addPrice = 0;
-            foreach (var item in MaterailIds)
+            foreach (var materialId in MaterailIds)
             {
                 int drinklevel = GameEntry.PersistentData.GetDrinkLevel(Id);
-                DRDrinkLevelup drinklevelup = GameEntry.DataTable.GetDataTable<DRDrinkLevelup>().GetDataRow(p => p.Id == item);
+                DRDrinkLevelup drinklevelup = GameEntry.DataTable.GetDataTable<DRDrinkLevelup>().GetDataRow(p => p.Id == materialId);
                 if (drinklevelup.Price > 0 && drinklevelup.Level <= drinklevel)
                 {
                     addPrice += drinklevelup.Price;
@@ -228,7 +228,7 @@ namespace SynoMex
             int drinkLevel = GameEntry.PersistentData.GetDrinkLevel(Id);
             // The factor is truncated to thousandths, and the multiplication comes before the
             // division to keep precision. Base 250 with factor 1.25: 250*1250/1000 = 312.
-            return (Price[drinkLevel - 1] + addPrice) *(BigInteger)(int)(percentage*1000f) / 1000;
+            return (Price[drinkLevel - 1] + addPrice) *(int)(percentage*1000f) / 1000;
         }
 
         /// <summary>
