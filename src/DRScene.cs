@@ -132,7 +132,7 @@ namespace SynoMex
         /// Sorts by Id, so gaps in Ids are allowed. Returns the scene row, or null for the lowest
         /// Id.
         /// </summary>
-        public DRScene PreviousSceneId()
+        public DRScene PreviousScene()
         {
             return GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows().OrderBy(p => p.Id).LastOrDefault(p => p.Id < Id);
         }
@@ -140,7 +140,7 @@ namespace SynoMex
         /// <summary>
         /// Returns the scene row with the next higher Id, or null for the highest.
         /// </summary>
-        public DRScene NextSceneId()
+        public DRScene NextScene()
         {
             return GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows().OrderBy(p => p.Id).FirstOrDefault(p => p.Id > Id);
         }
