@@ -68,11 +68,11 @@ namespace SynoMex
             int sum = GameEntry.DataTable.GetDataTable<DRChallengeTask>().GetDataRows(p => p.BossId == bossId).Sum(p => p.Weight);
             int points = Random.Range(0, sum);
             var tasks = GameEntry.DataTable.GetDataTable<DRChallengeTask>().GetDataRows(p => p.BossId == bossId);
-            int start = 0;
+            int cumulativeWeight = 0;
             for (var i = 0; i < tasks.Length; i++)
             {
-                start += tasks[i].Weight;
-                if (points < start)
+                cumulativeWeight += tasks[i].Weight;
+                if (points < cumulativeWeight)
                 {
                     return tasks[i];
                 }
