@@ -276,7 +276,7 @@ namespace SynoMex
             levelUpButton.onClick.RemoveAllListeners();
             levelUpButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 int level = GameEntry.PersistentData.GetPlayerLevel();
                 // Level 200 is the cap; at or above it the click only plays the sound and changes
                 // nothing.
@@ -311,7 +311,7 @@ namespace SynoMex
             RightAdButton.onClick.RemoveAllListeners();
             RightAdButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 this.RightAdCont.gameObject.SetActive(false);
                 rightAdTicking = false;
                 adTimeCnt = 0;
@@ -324,14 +324,14 @@ namespace SynoMex
             SwitchSceneButton.onClick.RemoveAllListeners();
             SwitchSceneButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 UIExtension.OpenUIForm(GameEntry.UI, UIFormId.SwitchScene);
             });
 
             ShopButton.onClick.RemoveAllListeners();
             ShopButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 UIExtension.OpenUIForm(GameEntry.UI, UIFormId.ShopForm);
             });
 
@@ -339,7 +339,7 @@ namespace SynoMex
             BossButton.onClick.RemoveAllListeners();
             BossButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 if (!Global.InChallenge)
                     UIExtension.OpenUIForm(GameEntry.UI, UIFormId.BossForm, 1);
             });
@@ -353,21 +353,21 @@ namespace SynoMex
             SettingButton.onClick.RemoveAllListeners();
             SettingButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 UIExtension.OpenUIForm(GameEntry.UI, UIFormId.SettingForm);
             });
 
             TaskButton.onClick.RemoveAllListeners();
             TaskButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 UIExtension.OpenUIForm(GameEntry.UI, UIFormId.TaskForm);
             });
 
             AdEarningButton.onClick.RemoveAllListeners();
             AdEarningButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 UIExtension.OpenUIForm(GameEntry.UI, UIFormId.AdEarningForm);
             });
 
@@ -557,7 +557,7 @@ namespace SynoMex
             // and the click does nothing. With too few coins the button is only disabled.
             CustomerButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 int burgerPriceLevel = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
                 int sceneId = GameEntry.PersistentData.GetCurrentLevel();
                 DRCustomerUpgrade upgradeRow = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p =>
@@ -632,7 +632,7 @@ namespace SynoMex
                     GameObject upgradeBar = this.CustomerUpgradeSlider.transform.Find("Fill Area/Image_Upgrade").gameObject;
                     DOTweenAnimation anim = upgradeBar.GetComponent<DOTweenAnimation>();
                     anim.DORestartById("Color_In");
-                    SoundExtension.PlaySound(GameEntry.Sound, 9);
+                    SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                 }
 
                 string originalStr = LocalizeFormatHelper.GetLocalizedString(customerFrequencyFormat);
@@ -663,7 +663,7 @@ namespace SynoMex
                 maxTip.gameObject.SetActive(true);
                 if (clickedButton)
                 {
-                    SoundExtension.PlaySound(GameEntry.Sound, 9);
+                    SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                 }
             }
         }
@@ -675,7 +675,7 @@ namespace SynoMex
             SpeedUpgradeButton.onClick.RemoveAllListeners();
             SpeedUpgradeButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 int burgerPriceLevel = GameEntry.PersistentData.GetSpeedLevel(0);
                 int sceneId = GameEntry.PersistentData.GetCurrentLevel();
                 // This is the same purchase flow as the customer button. It also fires
@@ -766,7 +766,7 @@ namespace SynoMex
                         GameObject upgradeBar = this.SpacingSlider.transform.Find("Fill Area/Image_Upgrade").gameObject;
                         DOTweenAnimation anim = upgradeBar.GetComponent<DOTweenAnimation>();
                         anim.DORestartById("Color_In");
-                        SoundExtension.PlaySound(GameEntry.Sound, 9);
+                        SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                     }
 
                     SpeedFactorText.text = string.Format("x{0:F1}", upgradeRow0.ConveyorSpeedFactor);
@@ -789,7 +789,7 @@ namespace SynoMex
                     maxTip.gameObject.SetActive(true);
                     if (buttonClicked)
                     {
-                        SoundExtension.PlaySound(GameEntry.Sound, 9);
+                        SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                     }
                 }
             }
@@ -803,7 +803,7 @@ namespace SynoMex
             PriceUpgradeButton.onClick.RemoveAllListeners();
             PriceUpgradeButton.onClick.AddListener(() =>
             {
-                SoundExtension.PlaySound(GameEntry.Sound, 5);
+                SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
                 int burgerPriceLevel = GameEntry.PersistentData.GetBurgerPriceLevel(0);
                 int sceneId = GameEntry.PersistentData.GetCurrentLevel();
                 DRPriceUpgrade upgradeRow = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
@@ -957,7 +957,7 @@ namespace SynoMex
                         GameObject upgradeBar = this.GoldenFactorSlider.transform.Find("Fill Area/Image_Upgrade").gameObject;
                         DOTweenAnimation anim = upgradeBar.GetComponent<DOTweenAnimation>();
                         anim.DORestartById("Color_In");
-                        SoundExtension.PlaySound(GameEntry.Sound, 9);
+                        SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                     }
                     BurgerPriceFactorText.text = string.Format("x{0:F1}", upgradeRow0.PriceFactor);
 
@@ -976,7 +976,7 @@ namespace SynoMex
                     maxTip.gameObject.SetActive(true);
                     if (buttonClicked)
                     {
-                        SoundExtension.PlaySound(GameEntry.Sound, 9);
+                        SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                     }
                 }
             }
@@ -1428,7 +1428,7 @@ namespace SynoMex
 
         private void _OnCommonEvent(object sender, GameEventArgs e)
         {
-            CommonEvent ce = (CommonEvent)e as CommonEvent;
+            CommonEvent ce = (CommonEvent)e;
             CommonEventType type = ce.EventType;
             switch (type)
             {
