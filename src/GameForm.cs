@@ -384,8 +384,8 @@ namespace SynoMex
             // The countdown is drawn as a time of day counted forward from this fixed base date.
             // The loop ends when the remaining time goes negative, since the base plus a negative
             // offset falls before the base date.
-            DateTime orgDt = new DateTime(2001, 1, 1, 0, 0, 0);
-            while(EarningCounterDownTime >= orgDt)
+            DateTime baseTime = new DateTime(2001, 1, 1, 0, 0, 0);
+            while(EarningCounterDownTime >= baseTime)
             {
                 // Elapsed time is measured from the saved start on the wall clock, so the display
                 // stays correct after pauses or a reopened form, and does not depend on frame
@@ -395,7 +395,7 @@ namespace SynoMex
                 // The text is written before the remaining time is recomputed, so each pass shows
                 // the value from the previous pass.
                 EarningText.text = EarningCounterDownTime.ToString("HH:mm:ss");
-                EarningCounterDownTime = orgDt.AddSeconds(seconds - ts.TotalSeconds);
+                EarningCounterDownTime = baseTime.AddSeconds(seconds - ts.TotalSeconds);
                 yield return new WaitForSeconds(1);
             }
             EarningSlider.value = 0;
@@ -434,9 +434,9 @@ namespace SynoMex
         public void UpdateEarningPanel()
         {
             bool active = false;
-            ObjectPair ip = GameEntry.PersistentData.GetEarningData();
+            ObjectPair earningData = GameEntry.PersistentData.GetEarningData();
             ObjectPair adEarning = GameEntry.PersistentData.GetAdEarning();
-            if(ip == null)
+            if(earningData == null)
             {
                 AdEarningButton.transform.parent.gameObject.SetActive(true);
                 if (adEarning != null)
@@ -471,9 +471,9 @@ namespace SynoMex
             else
             {
                 AdEarningButton.transform.parent.gameObject.SetActive(false);
-                DateTime checkTime = (DateTime)ip.Second;
-                int timeId = (int)ip.First;
-                DREarning earningRow = GameEntry.DataTable.GetDataTable<DREarning>().GetDataRow(timeId);
+                DateTime checkTime = (DateTime)earningData.Second;
+                int earningId = (int)earningData.First;
+                DREarning earningRow = GameEntry.DataTable.GetDataTable<DREarning>().GetDataRow(earningId);
                 TimeSpan ts = DateTime.Now - checkTime;
                 // The earning row's Time is in minutes, so the coroutine below is given Time * 60
                 // seconds. Example: a 30 minute boost started 10 minutes ago shows 00:20:00 and a
@@ -558,10 +558,10 @@ namespace SynoMex
             CustomerButton.onClick.AddListener(() =>
             {
                 SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
-                int burgerPriceLevel = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
+                int customerLevel = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
                 int sceneId = GameEntry.PersistentData.GetCurrentLevel();
                 DRCustomerUpgrade upgradeRow = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p =>
-                p.SceneId == sceneId && p.Level == burgerPriceLevel + 1);
+                p.SceneId == sceneId && p.Level == customerLevel + 1);
                 if (upgradeRow != null)
                 {
                     BigInteger coins = GameEntry.PersistentData.GetCoinCount();
@@ -574,7 +574,7 @@ namespace SynoMex
                         CustomerButton.interactable = true;
                         // The level is saved before the coins are deducted and the panels refresh.
                         // The pre-increment makes the analytics event report the new level.
-                        GameEntry.PersistentData.SetCustomerUpgradeLevel(++burgerPriceLevel, 0);
+                        GameEntry.PersistentData.SetCustomerUpgradeLevel(++customerLevel, 0);
                         GameEntry.PersistentData.SetCoinCount(coins - upgradeRow.Price);
                         UpdateCustomerButton(true);
                         UpdateCoinText();
@@ -582,7 +582,7 @@ namespace SynoMex
                         FireSpendEvent();
                         HandlePlayerGuide();
                         HBSDKManager sdkm = Global.SDKManager.GetComponent<HBSDKManager>();
-                        sdkm.SceneUpgradeObj.level = burgerPriceLevel;
+                        sdkm.SceneUpgradeObj.level = customerLevel;
                         sdkm.SceneUpgradeObj.content = "customer";
                         sdkm.SendEvent(SDKStatisticsEventType.SceneUpgrade);
                     }
@@ -621,9 +621,9 @@ namespace SynoMex
             }
             else if (upgradeRow.UpgradePercentage < 1f)
             {
-                var upRow1 = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p =>
+                var nextRow = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p =>
                 p.SceneId == sceneNum && p.Level == customerLevel + 1);
-                CustomerUpgradePrice.text = upRow1.Price.CustomString();
+                CustomerUpgradePrice.text = nextRow.Price.CustomString();
                 CustomerUpgradeSlider.value = upgradeRow.UpgradePercentage;
                 // A percentage of 0 right after a click marks the start of a new bar stage, so the
                 // fill flash and sound play only then.
@@ -650,11 +650,11 @@ namespace SynoMex
 
                 CustomerUpgradeSlider.value = 1f;
 
-                string originalntStr = LocalizeFormatHelper.GetLocalizedString(maxCustomerFormat);
-                MaxCustomerText.text = LocalizeFormatHelper.FormatValue(originalntStr, maxLevelRow.CustomerSpace);
+                string originalStr = LocalizeFormatHelper.GetLocalizedString(maxCustomerFormat);
+                MaxCustomerText.text = LocalizeFormatHelper.FormatValue(originalStr, maxLevelRow.CustomerSpace);
 
-                originalntStr = LocalizeFormatHelper.GetLocalizedString(customerFrequencyFormat);
-                CustomerFrequencyText.text = LocalizeFormatHelper.FormatValue(originalntStr, (decimal)maxLevelRow.IdleCustomerFactor, "#,###.##");
+                originalStr = LocalizeFormatHelper.GetLocalizedString(customerFrequencyFormat);
+                CustomerFrequencyText.text = LocalizeFormatHelper.FormatValue(originalStr, (decimal)maxLevelRow.IdleCustomerFactor, "#,###.##");
 
                 // Hiding the price and showing the max panel is undone only by Clear, which brings
                 // both back before refreshing.
@@ -676,13 +676,13 @@ namespace SynoMex
             SpeedUpgradeButton.onClick.AddListener(() =>
             {
                 SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.ButtonTap);
-                int burgerPriceLevel = GameEntry.PersistentData.GetSpeedLevel(0);
+                int speedLevel = GameEntry.PersistentData.GetSpeedLevel(0);
                 int sceneId = GameEntry.PersistentData.GetCurrentLevel();
                 // This is the same purchase flow as the customer button. It also fires
                 // ConveyorSpeedChanged, so the conveyor can pick up the new speed from the saved
                 // level.
                 DRSpeedUpgrade upgradeRow = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
-                p.SceneId == sceneId && p.Level == burgerPriceLevel + 1);
+                p.SceneId == sceneId && p.Level == speedLevel + 1);
                 if (upgradeRow != null)
                 {
                     BigInteger coins = GameEntry.PersistentData.GetCoinCount();
@@ -693,7 +693,7 @@ namespace SynoMex
                     else
                     {
                         SpeedUpgradeButton.interactable = true;
-                        GameEntry.PersistentData.SetSpeedLevel(++burgerPriceLevel, 0);
+                        GameEntry.PersistentData.SetSpeedLevel(++speedLevel, 0);
                         GameEntry.PersistentData.SetCoinCount(coins - upgradeRow.Price);
                         UpdateSpeedButton(true);
                         CommonEvent ce = ReferencePool.Acquire<CommonEvent>();
@@ -704,7 +704,7 @@ namespace SynoMex
                         FireSpendEvent();
                         HandlePlayerGuide();
                         HBSDKManager sdkm = Global.SDKManager.GetComponent<HBSDKManager>();
-                        sdkm.SceneUpgradeObj.level = burgerPriceLevel;
+                        sdkm.SceneUpgradeObj.level = speedLevel;
                         sdkm.SceneUpgradeObj.content = "speed";
                         sdkm.SendEvent(SDKStatisticsEventType.SceneUpgrade);
                     }
@@ -734,34 +734,34 @@ namespace SynoMex
 
         private void UpdateSpeedButton(bool buttonClicked = false)
         {
-            int burgerLevel = GameEntry.PersistentData.GetSpeedLevel(0);
-            SpeedLevelText.text = burgerLevel.ToString();
+            int speedLevel = GameEntry.PersistentData.GetSpeedLevel(0);
+            SpeedLevelText.text = speedLevel.ToString();
             int sceneId = GameEntry.PersistentData.GetCurrentLevel();
-            if (burgerLevel == 0)
+            if (speedLevel == 0)
             {
-                DRSpeedUpgrade upgradeRow1 = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
+                DRSpeedUpgrade firstRow = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
                 p.SceneId == sceneId && p.Level == 1);
-                SpeedUpgradePriceText.text = upgradeRow1.Price.CustomString();
+                SpeedUpgradePriceText.text = firstRow.Price.CustomString();
                 SpacingSlider.value = 0f;
                 DRParam param = paramTable.GetDataRow(p => p.Name == "Defalut_Speed_Conveyer");
                 float speedFactor = float.Parse(param.Value, CultureInfo.InvariantCulture);
                 SpeedFactorText.text = string.Format("x{0:F1}", speedFactor);
                 param = paramTable.GetDataRow(p => p.Name == "Defalut_Speed_Spacing");
-                int syringeSpacing = int.Parse(param.Value);
+                int spacing = int.Parse(param.Value);
                 string originalStr = LocalizeFormatHelper.GetLocalizedString(upgradeSpacingFormat);
-                SpacingFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, syringeSpacing);
+                SpacingFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, spacing);
             }
             else
             {
-                DRSpeedUpgrade upgradeRow0 = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
-                p.SceneId == sceneId && p.Level == burgerLevel);
-                if (upgradeRow0.UpgradePercentage < 1f)
+                DRSpeedUpgrade currentRow = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
+                p.SceneId == sceneId && p.Level == speedLevel);
+                if (currentRow.UpgradePercentage < 1f)
                 {
-                    var upRow2 = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
-                    p.SceneId == sceneId && p.Level == burgerLevel + 1);
-                    SpeedUpgradePriceText.text = upRow2.Price.CustomString();
-                    SpacingSlider.value = upgradeRow0.UpgradePercentage;
-                    if (upgradeRow0.UpgradePercentage == 0 && buttonClicked)
+                    var nextRow = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
+                    p.SceneId == sceneId && p.Level == speedLevel + 1);
+                    SpeedUpgradePriceText.text = nextRow.Price.CustomString();
+                    SpacingSlider.value = currentRow.UpgradePercentage;
+                    if (currentRow.UpgradePercentage == 0 && buttonClicked)
                     {
                         GameObject upgradeBar = this.SpacingSlider.transform.Find("Fill Area/Image_Upgrade").gameObject;
                         DOTweenAnimation anim = upgradeBar.GetComponent<DOTweenAnimation>();
@@ -769,10 +769,10 @@ namespace SynoMex
                         SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                     }
 
-                    SpeedFactorText.text = string.Format("x{0:F1}", upgradeRow0.ConveyorSpeedFactor);
+                    SpeedFactorText.text = string.Format("x{0:F1}", currentRow.ConveyorSpeedFactor);
 
                     string originalStr = LocalizeFormatHelper.GetLocalizedString(upgradeSpacingFormat);
-                    SpacingFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, upgradeRow0.BurgerSpaceFactor);
+                    SpacingFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, currentRow.BurgerSpaceFactor);
                 }
                 else
                 {
@@ -867,15 +867,15 @@ namespace SynoMex
         private void UpdateButtonsStatus()
         {
             int sceneId = GameEntry.PersistentData.GetCurrentLevel();
-            int burgerPriceLevel = GameEntry.PersistentData.GetBurgerPriceLevel(0);
+            int level = GameEntry.PersistentData.GetBurgerPriceLevel(0);
             
-            DRPriceUpgrade upgradeRow = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
-            p.SceneId == sceneId && p.Level == burgerPriceLevel + 1);
+            DRPriceUpgrade priceRow = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
+            p.SceneId == sceneId && p.Level == level + 1);
 
             BigInteger coins = GameEntry.PersistentData.GetCoinCount();
-            if (upgradeRow != null)
+            if (priceRow != null)
             {
-                if (coins < upgradeRow.Price)
+                if (coins < priceRow.Price)
                 {
                     PriceUpgradeButton.interactable = false;
                 }
@@ -885,12 +885,12 @@ namespace SynoMex
                 }
             }
 
-            burgerPriceLevel = GameEntry.PersistentData.GetSpeedLevel(0);
-            DRSpeedUpgrade upgradeRow1 = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
-            p.SceneId == sceneId && p.Level == burgerPriceLevel + 1);
-            if (upgradeRow1 != null)
+            level = GameEntry.PersistentData.GetSpeedLevel(0);
+            DRSpeedUpgrade speedRow = GameEntry.DataTable.GetDataTable<DRSpeedUpgrade>().GetDataRow(p =>
+            p.SceneId == sceneId && p.Level == level + 1);
+            if (speedRow != null)
             {
-                if (coins < upgradeRow1.Price)
+                if (coins < speedRow.Price)
                 {
                     SpeedUpgradeButton.interactable = false;
                 }
@@ -900,12 +900,12 @@ namespace SynoMex
                 }
             }   
 
-            burgerPriceLevel = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
-            DRCustomerUpgrade upgradeRow2 = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p =>
-            p.SceneId == sceneId && p.Level == burgerPriceLevel + 1);
-            if (upgradeRow2 != null)
+            level = GameEntry.PersistentData.GetCustomerUpgradeLevel(0);
+            DRCustomerUpgrade customerRow = GameEntry.DataTable.GetDataTable<DRCustomerUpgrade>().GetDataRow(p =>
+            p.SceneId == sceneId && p.Level == level + 1);
+            if (customerRow != null)
             {
-                if (coins < upgradeRow2.Price)
+                if (coins < customerRow.Price)
                 {
                     CustomerButton.interactable = false;
                 }
@@ -923,7 +923,7 @@ namespace SynoMex
             int sceneId = GameEntry.PersistentData.GetCurrentLevel();
             if (burgerPriceLevel == 0)
             {
-                DRPriceUpgrade upgradeRow0 = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
+                DRPriceUpgrade firstRow = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
                 p.SceneId == sceneId && p.Level == 1);
 
                 DRParam param = paramTable.GetDataRow(p => p.Name == "Defalut_Price_Multiple");
@@ -937,38 +937,38 @@ namespace SynoMex
                 // example 0.15 shows as 15. The cast cuts off any decimals.
                 GoldenBurgerFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, (int)(priceFactor * 100f));
                 GoldenFactorSlider.value = 0;
-                PriceUpgradePriceText.text = upgradeRow0.Price.CustomString();
+                PriceUpgradePriceText.text = firstRow.Price.CustomString();
             }
             else
             {
-                var upgradeRow0 = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
+                var currentRow = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
                 p.SceneId == sceneId && p.Level == burgerPriceLevel);
-                var upgradeRow1 = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
+                var nextRow = GameEntry.DataTable.GetDataTable<DRPriceUpgrade>().GetDataRow(p =>
                 p.SceneId == sceneId && p.Level == burgerPriceLevel + 1);
                 
-                // upgradeRow1 is used only while the current row is below 100 percent; at the
+                // nextRow is used only while the current row is below 100 percent; at the
                 // maximum it can be null and is not read.
-                if (upgradeRow0.UpgradePercentage < 1f)
+                if (currentRow.UpgradePercentage < 1f)
                 {
-                    PriceUpgradePriceText.text = upgradeRow1.Price.CustomString();
-                    GoldenFactorSlider.value = upgradeRow0.UpgradePercentage;
-                    if(upgradeRow0.UpgradePercentage == 0 && buttonClicked)
+                    PriceUpgradePriceText.text = nextRow.Price.CustomString();
+                    GoldenFactorSlider.value = currentRow.UpgradePercentage;
+                    if(currentRow.UpgradePercentage == 0 && buttonClicked)
                     {
                         GameObject upgradeBar = this.GoldenFactorSlider.transform.Find("Fill Area/Image_Upgrade").gameObject;
                         DOTweenAnimation anim = upgradeBar.GetComponent<DOTweenAnimation>();
                         anim.DORestartById("Color_In");
                         SoundExtension.PlaySound(GameEntry.Sound, Constant.Sound.PSCUpgrade);
                     }
-                    BurgerPriceFactorText.text = string.Format("x{0:F1}", upgradeRow0.PriceFactor);
+                    BurgerPriceFactorText.text = string.Format("x{0:F1}", currentRow.PriceFactor);
 
                     string originalStr = LocalizeFormatHelper.GetLocalizedString(upgradeGoldenFormat);
-                    GoldenBurgerFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, (int)(upgradeRow0.GoldenBurger * 100f));
+                    GoldenBurgerFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, (int)(currentRow.GoldenBurger * 100f));
                 }
                 else
                 {
-                    BurgerPriceFactorText.text = string.Format("x{0:F1}", upgradeRow0.PriceFactor);
+                    BurgerPriceFactorText.text = string.Format("x{0:F1}", currentRow.PriceFactor);
                     string originalStr = LocalizeFormatHelper.GetLocalizedString(upgradeGoldenFormat);
-                    GoldenBurgerFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, (int)(upgradeRow0.GoldenBurger * 100f));
+                    GoldenBurgerFactorText.text = LocalizeFormatHelper.FormatValue(originalStr, (int)(currentRow.GoldenBurger * 100f));
                     GoldenFactorSlider.value = 1f;
 
                     PriceUpgradePriceText.gameObject.SetActive(false);
@@ -1040,9 +1040,9 @@ namespace SynoMex
             float time = 0;
 
             bool increase = true;
-            BigInteger tagCoin = GameEntry.PersistentData.GetCoinCount();
+            BigInteger targetCoin = GameEntry.PersistentData.GetCoinCount();
             BigInteger orgCoin = startCoinCnt;
-            BigInteger diff = tagCoin - startCoinCnt;
+            BigInteger diff = targetCoin - startCoinCnt;
             if(diff < 0)
             {
                 increase = false;
@@ -1225,11 +1225,11 @@ namespace SynoMex
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
             int level = GameEntry.PersistentData.GetPlayerLevel();
-            int testLevel = GameEntry.PersistentData.GetMaxUnlockLevelId();
+            int maxUnlockLevel = GameEntry.PersistentData.GetMaxUnlockLevelId();
             // The offer timer starts only above the level in Advertisement_level, default 3, and
             // only while the current scene is not past the highest unlocked one. adTime == 0 means
             // no timer is running.
-            if(level > allowAdLevel && adTime == 0 && GameEntry.PersistentData.GetCurrentLevel() <= testLevel)
+            if(level > allowAdLevel && adTime == 0 && GameEntry.PersistentData.GetCurrentLevel() <= maxUnlockLevel)
             {
                 PrepareRightAd();
             }
@@ -1279,21 +1279,21 @@ namespace SynoMex
 
         private void ShowRightAdButton()
         {
-            int minVip = 10;
-            int maxVip = 10;
+            int vipWeight = 10;
+            int burgerWeight = 10;
             DRParam param = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Advertisement_Type");
             if (param != null)
             {
                 string[] parts = param.Value.Split(new char[] { ',' });
-                minVip = int.Parse(parts[0]);
-                maxVip = int.Parse(parts[1]);
+                vipWeight = int.Parse(parts[0]);
+                burgerWeight = int.Parse(parts[1]);
             }
             // Chooses VIP or burger with weights from "Advertisement_Type" as "vip,burger".
             // Range(0, a + b) gives a + b values, so VIP wins a of them. With the default 10,10
             // that is 10 in 20. During a challenge the boss holds the VIP's seat, so the burger is
             // chosen.
-            int r = UnityEngine.Random.Range(0, minVip + maxVip);
-            if(r < minVip && !Global.InChallenge)
+            int r = UnityEngine.Random.Range(0, vipWeight + burgerWeight);
+            if(r < vipWeight && !Global.InChallenge)
             {
                 vipBonus = true;
                 ImgVipBonus.gameObject.SetActive(true);
@@ -1458,14 +1458,14 @@ namespace SynoMex
                         if (vipBonus)
                         {
                             ce.EventType = CommonEventType.ShowVipCustomer;
-                            int vc = GameEntry.PersistentData.GetVipShownCount();
-                            GameEntry.PersistentData.SetVipShownCount(vc + 1);
+                            int vipShownCount = GameEntry.PersistentData.GetVipShownCount();
+                            GameEntry.PersistentData.SetVipShownCount(vipShownCount + 1);
                         }
                         else
                         {
                             ce.EventType = CommonEventType.ShowAdvBurger;
-                            int sb = GameEntry.PersistentData.GetSuperBurgerShownCnt();
-                            GameEntry.PersistentData.SetSuperBurgerShownCnt(sb + 1);
+                            int superBurgerShownCount = GameEntry.PersistentData.GetSuperBurgerShownCnt();
+                            GameEntry.PersistentData.SetSuperBurgerShownCnt(superBurgerShownCount + 1);
                         }
                         GameEntry.Event.Fire(this, ce);
                         if (vipBonus)
