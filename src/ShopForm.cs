@@ -257,8 +257,8 @@ namespace SynoMex
 			diamondEffects = new GameObject[3];
 			var effects = coinEffects;
 
-			var Text = LocalizeFormatHelper.GetLocalizedString("Level_Level");
-			LevelText.text = LocalizeFormatHelper.FormatValue(Text, GameEntry.PersistentData.GetPlayerLevel());
+			var levelFormat = LocalizeFormatHelper.GetLocalizedString("Level_Level");
+			LevelText.text = LocalizeFormatHelper.FormatValue(levelFormat, GameEntry.PersistentData.GetPlayerLevel());
 			CoinText.text = GameEntry.PersistentData.GetCoinCount().CustomString();
 			DiamondText.text = string.Format("{0}", GameEntry.PersistentData.GetDiamondCount());
 
@@ -328,13 +328,13 @@ namespace SynoMex
 			freeDiamondTime = GameEntry.PersistentData.GetFreeDiamondTime();
 			if (freeDiamondTime != System.DateTime.MinValue)
 			{
-				var tS = System.DateTime.Now - freeDiamondTime;
-				var s = (int)tS.TotalSeconds;
+				var sinceClaim = System.DateTime.Now - freeDiamondTime;
+				var secondsSinceClaim = (int)sinceClaim.TotalSeconds;
 
-				if (s <= cdTime)
+				if (secondsSinceClaim <= cdTime)
 				{
 					CounterDownTime = new System.DateTime(2000, 1, 1);
-					CounterDownTime = CounterDownTime.AddSeconds(cdTime - s);
+					CounterDownTime = CounterDownTime.AddSeconds(cdTime - secondsSinceClaim);
 				}
 			}
 
@@ -445,11 +445,11 @@ namespace SynoMex
 			data2 = GameEntry.DataTable.GetDataTable<DRIAP>().GetDataRow(p => p.ProductId == "burger.tapper.diamond.4");
 			DiamondPriceText4.text = string.Format("${0:F2}", data2 != null ? data2.Price : 0f);
 
-			var data4 = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_Manager_Lobby_Multiple");
-			LobbyMultipleText.text = string.Format("x{0}", data4.Value);
+			var multipleParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_Manager_Lobby_Multiple");
+			LobbyMultipleText.text = string.Format("x{0}", multipleParam.Value);
 
-			data4 = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_Manager_Night_Multiple");
-			DutyMultipleText.text = string.Format("x{0}", data4.Value);
+			multipleParam = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_Manager_Night_Multiple");
+			DutyMultipleText.text = string.Format("x{0}", multipleParam.Value);
 
 			var data3 = GameEntry.DataTable.GetDataTable<DRIAP>().GetDataRow(p => p.ProductId == "burger.tapper.manager.1");
 			LobbyPriceText.text = string.Format("${0:F2}", data3.Price);
@@ -592,18 +592,18 @@ namespace SynoMex
 		private void CheckVersion()
 		{
 			var param = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow( p => p.Name == "Version");
-			int v = int.Parse(param.Value);
+			int version = int.Parse(param.Value);
 
-			if (v == 1)
+			if (version == 1)
 			{
 				PanelSwitch.SetActive(false);
 				SelectedPanel.gameObject.SetActive(false);
 				ShopPanel.gameObject.SetActive(true);
 
-				RectTransform r = ShopPanel.transform.parent as RectTransform;
-				Vector2 v2 = r.offsetMin;
-				v2.y = 50;
-				r.offsetMin = v2;
+				RectTransform panelRect = ShopPanel.transform.parent as RectTransform;
+				Vector2 offsetMin = panelRect.offsetMin;
+				offsetMin.y = 50;
+				panelRect.offsetMin = offsetMin;
 			}
 		}
 
@@ -699,10 +699,10 @@ namespace SynoMex
 			var dr = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_FreeDiamonds_TimePerDay");
 			var timePerDay = int.Parse(dr.Value);
 			var getTime = GameEntry.PersistentData.GetFreeDiamondTime();
-			var Panel_Get = FreeDiamondButton.gameObject.transform.Find("Image_BG/Panel_Get");
-			var Text_Out = FreeDiamondButton.gameObject.transform.Find("Image_BG/Text_More");
+			var getPanel = FreeDiamondButton.gameObject.transform.Find("Image_BG/Panel_Get");
+			var moreText = FreeDiamondButton.gameObject.transform.Find("Image_BG/Text_More");
 
-			bool flag = false;
+			bool usedUp = false;
 			if (getTime == System.DateTime.MinValue)
 			{
 				// 第一次拿时间
@@ -717,7 +717,7 @@ namespace SynoMex
 					// 同一天 次数用完就还不能获取
 					if (gotTimes >= timePerDay)
 					{
-						flag = true;
+						usedUp = true;
 					}
 				}
 				else
@@ -726,16 +726,16 @@ namespace SynoMex
 				}
 			}
 
-			if (flag)
+			if (usedUp)
 			{
-				Panel_Get.gameObject.SetActive(false);
-				Text_Out.gameObject.SetActive(true);
+				getPanel.gameObject.SetActive(false);
+				moreText.gameObject.SetActive(true);
 				FreeDiamondButton.interactable = false;
 			}
 			else
 			{
-				Panel_Get.gameObject.SetActive(true);
-				Text_Out.gameObject.SetActive(false);
+				getPanel.gameObject.SetActive(true);
+				moreText.gameObject.SetActive(false);
 				FreeDiamondButton.interactable = true;
 			}
 		}
@@ -904,18 +904,18 @@ namespace SynoMex
 			while (time < duration)
 			{
 				time += Time.deltaTime;
-				int t;
+				int percentage;
 				if (increase)
 				{
-					t = (int)(Mathf.Lerp(0, 1, time / duration) * 100);
+					percentage = (int)(Mathf.Lerp(0, 1, time / duration) * 100);
 				}
 				else
 				{
-					t = (int)(Mathf.Lerp(1, 0, 1 - time / duration) * 100);
+					percentage = (int)(Mathf.Lerp(1, 0, 1 - time / duration) * 100);
 				}
 
-				BigInteger d = diff * t / 100;
-				CoinText.text = (orgCoin + d).CustomString();
+				BigInteger coinDiff = diff * percentage / 100;
+				CoinText.text = (orgCoin + coinDiff).CustomString();
 				yield return new WaitForEndOfFrame();
 			}
 
@@ -1028,24 +1028,24 @@ namespace SynoMex
 
 		private void UpdateSuperBurgerPanel()
 		{
-			var num = GameEntry.PersistentData.GetSuperBurgerLevel();
-			var d = GameEntry.DataTable.GetDataTable<DRSuperDrink>().GetDataRow(num);
+			var level = GameEntry.PersistentData.GetSuperBurgerLevel();
+			var d = GameEntry.DataTable.GetDataTable<DRSuperDrink>().GetDataRow(level);
 			var nextD = d.NextLevel();
-			var Text = LocalizeFormatHelper.GetLocalizedString("Level_LV");
+			var levelFormat = LocalizeFormatHelper.GetLocalizedString("Level_LV");
 			if (nextD == null)
 			{
 				ImgSuperBurgerArrow.gameObject.SetActive(false);
 				SuperBurgerButton.interactable = false;
 				ImgMaxPanel.gameObject.SetActive(true);
-				SuperBurgerLevelHigher.text = LocalizeFormatHelper.FormatValue(Text, d.Id);
+				SuperBurgerLevelHigher.text = LocalizeFormatHelper.FormatValue(levelFormat, d.Id);
 			}
 			else
 			{
 				ImgSuperBurgerArrow.gameObject.SetActive(true);
 				SuperBurgerButton.interactable = true;
 				ImgMaxPanel.gameObject.SetActive(false);
-				SuperBurgerLevelLower.text = LocalizeFormatHelper.FormatValue(Text, d.Id);
-				SuperBurgerLevelHigher.text = LocalizeFormatHelper.FormatValue(Text, nextD.Id);
+				SuperBurgerLevelLower.text = LocalizeFormatHelper.FormatValue(levelFormat, d.Id);
+				SuperBurgerLevelHigher.text = LocalizeFormatHelper.FormatValue(levelFormat, nextD.Id);
 				SuperBurgerPrice.text = string.Format("{0}", nextD.Cost);
 			}
 		}
@@ -1099,38 +1099,38 @@ namespace SynoMex
 
 		private void UpdateVipLevelPanel()
 		{
-			var num = GameEntry.PersistentData.GetVipLevel();
-			var d = GameEntry.DataTable.GetDataTable<DRVipLevel>().GetDataRow(num);
+			var level = GameEntry.PersistentData.GetVipLevel();
+			var d = GameEntry.DataTable.GetDataTable<DRVipLevel>().GetDataRow(level);
 			var nextD = d.NextLevel();
 
-			var Text = LocalizeFormatHelper.GetLocalizedString("Level_LV");
+			var levelFormat = LocalizeFormatHelper.GetLocalizedString("Level_LV");
 			if (nextD == null)
 			{
 				ImgVipArrow.gameObject.SetActive(false);
 				VipLevelButton.interactable = false;
 				ImgVipMaxPanel.gameObject.SetActive(true);
-				VipHigherText.text = LocalizeFormatHelper.FormatValue(Text, d.Id);
+				VipHigherText.text = LocalizeFormatHelper.FormatValue(levelFormat, d.Id);
 			}
 			else
 			{
 				ImgVipArrow.gameObject.SetActive(true);
 				VipLevelButton.interactable = true;
 				ImgVipMaxPanel.gameObject.SetActive(false);
-				VipLowerText.text = LocalizeFormatHelper.FormatValue(Text, d.Id);
-				VipHigherText.text = LocalizeFormatHelper.FormatValue(Text, nextD.Id);
+				VipLowerText.text = LocalizeFormatHelper.FormatValue(levelFormat, d.Id);
+				VipHigherText.text = LocalizeFormatHelper.FormatValue(levelFormat, nextD.Id);
 				VipPriceText.text = string.Format("{0}", nextD.Cost);
 			}
 		}
 
 		private void InitEarningPanel()
 		{
-			var ad = GameEntry.PersistentData.GetAdEarning();
+			var adEarning = GameEntry.PersistentData.GetAdEarning();
 			bool activeAd = false;
-			if (ad != null)
+			if (adEarning != null)
 			{
-				var adTime = (DateTime)ad.Second;
-				var adType = (int)ad.First;
-				if ((DateTime.Now - adTime).TotalSeconds < adType)
+				var adTime = (DateTime)adEarning.Second;
+				var adSeconds = (int)adEarning.First;
+				if ((DateTime.Now - adTime).TotalSeconds < adSeconds)
 				{
 					activeAd = true;
 				}
@@ -1168,11 +1168,11 @@ namespace SynoMex
 			EarningTimeText3.text = string.Format("{0} min", datas[2].Time);
 			EarningTimeText4.text = string.Format("{0} min", datas[3].Time);
 
-				var Text = LocalizeFormatHelper.GetLocalizedString("Shop_Income");
-			EarningFacText1.text = LocalizeFormatHelper.FormatValue(Text, datas[0].Multiple);
-			EarningFacText2.text = LocalizeFormatHelper.FormatValue(Text, datas[1].Multiple);
-			EarningFacText3.text = LocalizeFormatHelper.FormatValue(Text, datas[2].Multiple);
-			EarningFacText4.text = LocalizeFormatHelper.FormatValue(Text, datas[3].Multiple);
+				var incomeFormat = LocalizeFormatHelper.GetLocalizedString("Shop_Income");
+			EarningFacText1.text = LocalizeFormatHelper.FormatValue(incomeFormat, datas[0].Multiple);
+			EarningFacText2.text = LocalizeFormatHelper.FormatValue(incomeFormat, datas[1].Multiple);
+			EarningFacText3.text = LocalizeFormatHelper.FormatValue(incomeFormat, datas[2].Multiple);
+			EarningFacText4.text = LocalizeFormatHelper.FormatValue(incomeFormat, datas[3].Multiple);
 
 			EarningButton1.onClick.RemoveAllListeners();
 			EarningButton1.onClick.AddListener(()=>
@@ -1249,8 +1249,8 @@ namespace SynoMex
 				manager.SendEvent(SDKStatisticsEventType.DiamondSuccess);
 				GameEntry.PersistentData.SetEarningData(id);
 				AddDiamond(-d.DiamondCost);
-					var Text = LocalizeFormatHelper.GetLocalizedString("Shop_Tips_Earning");
-					var s = LocalizeFormatHelper.FormatValue(Text, d.Multiple, d.Time);
+					var tipsFormat = LocalizeFormatHelper.GetLocalizedString("Shop_Tips_Earning");
+					var s = LocalizeFormatHelper.FormatValue(tipsFormat, d.Multiple, d.Time);
 				UIExtension.OpenUIForm(GameEntry.UI, UIFormId.TipMessageForm, s);
 
 				var evt = ReferencePool.Acquire<CommonEvent>();
@@ -1604,10 +1604,10 @@ namespace SynoMex
 			base.OnUpdate(elapseSeconds, realElapseSeconds);
 			if (freeDiamondTime != System.DateTime.MinValue)
 			{
-				var tS = System.DateTime.Now - freeDiamondTime;
-				var s = (int)tS.TotalSeconds;
+				var sinceClaim = System.DateTime.Now - freeDiamondTime;
+				var secondsSinceClaim = (int)sinceClaim.TotalSeconds;
 
-				if (s > cdTime)
+				if (secondsSinceClaim > cdTime)
 				{
 					FreeDiamondPanel.gameObject.SetActive(true);
 					CDPanel.SetActive(false);
@@ -1675,8 +1675,8 @@ namespace SynoMex
 				{
 					freeDiamondTime = System.DateTime.Now;
 					GameEntry.PersistentData.SetFreeDiamondTime();
-					var t = GameEntry.PersistentData.GotFreeDiamondTimes();
-					GameEntry.PersistentData.SetGotFreeDiamondTimes(t + 1);
+					var gotTimes = GameEntry.PersistentData.GotFreeDiamondTimes();
+					GameEntry.PersistentData.SetGotFreeDiamondTimes(gotTimes + 1);
 
 					CounterDownTime = new System.DateTime(2000, 1, 1);
 					CounterDownTime = CounterDownTime.AddSeconds(cdTime);
@@ -1690,7 +1690,7 @@ namespace SynoMex
 					FreeDiamondButton.interactable = false;
 
 					var data = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Shop_FreeDiamonds_Quantity");
-					PlaySound(1);
+					PlaySound(Constant.Sound.GotDiamond);
 					AddDiamond(int.Parse(data.Value));
 					UIExtension.OpenUIForm(GameEntry.UI, UIFormId.TipMessageForm, new ObjectPair(false, int.Parse(data.Value)));
 
