@@ -64,9 +64,9 @@ namespace SynoMex
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets("U_Icon_Coin_1"),
                     typeof(Sprite),
-                    new LoadAssetCallbacks((a, b, c, d) =>
+                    new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                         {
-                            var sp = (Sprite) b;
+                            var sp = (Sprite) asset;
                             ImgReward.sprite = sp;
                             ImgLockedReward.sprite = sp;
                         }
@@ -77,9 +77,9 @@ namespace SynoMex
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets("U_Icon_Diamond_1"),
                     typeof(Sprite),
-                    new LoadAssetCallbacks((a, b, c, d) =>
+                    new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                         {
-                            var sp = (Sprite) b;
+                            var sp = (Sprite) asset;
                             ImgReward.sprite = sp;
                             ImgLockedReward.sprite = sp;
                         }
@@ -91,7 +91,7 @@ namespace SynoMex
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
                     typeof(Sprite),
-                    new LoadAssetCallbacks((a, b, c, d) => { ImgIcon.sprite = (Sprite) b; }
+                    new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgIcon.sprite = (Sprite) asset; }
                     )
                 );
 
@@ -101,13 +101,13 @@ namespace SynoMex
                 TitleText.text = LocalizeFormatHelper.GetLocalizedString("Task_Label_Player");
 
                 //计算进度
-                var tgv = task.TaskTagValue;
+                var tagValue = task.TaskTagValue;
                 // A goal counts as complete once the current value reaches the target; the shown
                 // progress is capped at the target, so level 12 against 10 reads "10/10".
-                if (playerLevel >= tgv)
+                if (playerLevel >= tagValue)
                 {
                     Slider.value = 1;
-                    progressText.text = string.Format("{0}/{1}", tgv, tgv);
+                    progressText.text = string.Format("{0}/{1}", tagValue, tagValue);
                     EnableButton();
                 }
                 else
@@ -119,12 +119,12 @@ namespace SynoMex
                     // Worked example: level 3 against a target of 10 gives a slider value of 0.3
                     // and "3/10". A target of 0 never reaches here because any value is at least
                     // 0.
-                    Slider.value = (float) playerLevel / (float) tgv;
-                    progressText.text = string.Format("{0}/{1}", playerLevel, tgv);
+                    Slider.value = (float) playerLevel / (float) tagValue;
+                    progressText.text = string.Format("{0}/{1}", playerLevel, tagValue);
                     BtnGet.interactable = false;
                 }
 
-                TextDesc.text = LocalizeFormatHelper.FormatValue(textDesc, tgv);
+                TextDesc.text = LocalizeFormatHelper.FormatValue(textDesc, tagValue);
 
             }
             else if (task.TaskType == TaskType.FunctionLevelTask)
@@ -143,7 +143,7 @@ namespace SynoMex
                     ImgScene.gameObject.SetActive(true);
                     GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.SceneIcon),
                         typeof(Sprite),
-                        new LoadAssetCallbacks((a, b, c, d) => { ImgScene.sprite = (Sprite) b; })
+                        new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgScene.sprite = (Sprite) asset; })
                     );
                 }
 
@@ -153,7 +153,7 @@ namespace SynoMex
                 {
                     GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
                         typeof(Sprite),
-                        new LoadAssetCallbacks((a, b, c, d) => { ImgIcon.sprite = (Sprite) b; }
+                        new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgIcon.sprite = (Sprite) asset; }
                         )
                     );
 
@@ -163,7 +163,7 @@ namespace SynoMex
                 {
                     GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
                         typeof(Sprite),
-                        new LoadAssetCallbacks((a, b, c, d) => { ImgIcon.sprite = (Sprite) b; }
+                        new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgIcon.sprite = (Sprite) asset; }
                         )
                     );
 
@@ -173,7 +173,7 @@ namespace SynoMex
                 {
                     GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
                         typeof(Sprite),
-                        new LoadAssetCallbacks((a, b, c, d) => { ImgIcon.sprite = (Sprite) b; }
+                        new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgIcon.sprite = (Sprite) asset; }
                         )
                     );
 
@@ -199,8 +199,8 @@ namespace SynoMex
                 // throw.
                 var scene = GameEntry.DataTable.GetDataTable<DRScene>().GetDataRow(task.SceneId());
 
-                string sceenName = LocalizeFormatHelper.GetLocalizedString(scene.Name);
-                TextDesc.text = LocalizeFormatHelper.FormatValue(textDesc, sceenName, tagValue);
+                string sceneName = LocalizeFormatHelper.GetLocalizedString(scene.Name);
+                TextDesc.text = LocalizeFormatHelper.FormatValue(textDesc, sceneName, tagValue);
 
             }
             else if (task.TaskType == TaskType.DrinkLevelTask)
@@ -211,71 +211,22 @@ namespace SynoMex
 
                 GameEntry.Resource.LoadAsset(AssetUtility.GetItemAsset(task.TaskIcon),
                     typeof(Sprite),
-                    new LoadAssetCallbacks((a, b, c, d) =>
+                    new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                         {
-                            var sp = (Sprite) b;
+                            var sp = (Sprite) asset;
                             var rectTransform = ImgIcon.gameObject.GetComponent<RectTransform>();
                             // Drink icons are sized to the sprite's own pixel size rather than the
                             // layout size.
                             rectTransform.sizeDelta = new Vector2(sp.rect.size.x, sp.rect.size.y);
-                            ImgIcon.sprite = (Sprite) b;
+                            ImgIcon.sprite = sp;
                         }
                     )
                 );
 
 
-                int py = GameEntry.PersistentData.GetDrinkLevel(task.TaskTagType);
-                int tg = task.TaskTagValue;
-                if (py >= tg)
-                {
-                    Slider.value = 1;
-                    progressText.text = string.Format("{0}/{1}", tg, tg);
-                    EnableButton();
-                }
-                else
-                {
-                    LockedPanel.SetActive(true);
-                    BtnGet.gameObject.SetActive(false);
-                    Slider.value = (float) py / (float) tg;
-                    progressText.text = string.Format("{0}/{1}", py, tg);
-                    BtnGet.interactable = false;
-                }
-
-                var scene = GameEntry.DataTable.GetDataTable<DRScene>().GetDataRow(task.SceneId());
-                string sceenName = LocalizeFormatHelper.GetLocalizedString(scene.Name);
-                TextDesc.text = LocalizeFormatHelper.FormatValue(textDesc, sceenName, task.DrinkNo(), tg);
-
-            }
-            else
-            {
-                SpecialTitleText.text = LocalizeFormatHelper.GetLocalizedString("Task_Label_Special");
-                TitleText.transform.parent.gameObject.SetActive(false);
-                SpecialTitleText.transform.parent.gameObject.SetActive(true);
-                int pv = 0;
+                int drinkLevel = GameEntry.PersistentData.GetDrinkLevel(task.TaskTagType);
                 int tagValue = task.TaskTagValue;
-                // Tag type 1 tracks the VIP shown count; any other tag type tracks the super
-                // burger shown count.
-                if (task.TaskTagType == 1)
-                {
-                    GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
-                        typeof(Sprite),
-                        new LoadAssetCallbacks((a, b, c, d) => { ImgIcon.sprite = (Sprite) b; }
-                        )
-                    );
-                    pv = GameEntry.PersistentData.GetVipShownCount();
-                }
-                else
-                {
-                    GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
-                        typeof(Sprite),
-                        new LoadAssetCallbacks((a, b, c, d) => { ImgIcon.sprite = (Sprite) b; }
-                        )
-                    );
-
-                    pv = GameEntry.PersistentData.GetSuperBurgerShownCnt();
-                }
-
-                if (pv >= tagValue)
+                if (drinkLevel >= tagValue)
                 {
                     Slider.value = 1;
                     progressText.text = string.Format("{0}/{1}", tagValue, tagValue);
@@ -285,8 +236,57 @@ namespace SynoMex
                 {
                     LockedPanel.SetActive(true);
                     BtnGet.gameObject.SetActive(false);
-                    Slider.value = (float) pv / (float) tagValue;
-                    progressText.text = string.Format("{0}/{1}", pv, tagValue);
+                    Slider.value = (float) drinkLevel / (float) tagValue;
+                    progressText.text = string.Format("{0}/{1}", drinkLevel, tagValue);
+                    BtnGet.interactable = false;
+                }
+
+                var scene = GameEntry.DataTable.GetDataTable<DRScene>().GetDataRow(task.SceneId());
+                string sceneName = LocalizeFormatHelper.GetLocalizedString(scene.Name);
+                TextDesc.text = LocalizeFormatHelper.FormatValue(textDesc, sceneName, task.DrinkNo(), tagValue);
+
+            }
+            else
+            {
+                SpecialTitleText.text = LocalizeFormatHelper.GetLocalizedString("Task_Label_Special");
+                TitleText.transform.parent.gameObject.SetActive(false);
+                SpecialTitleText.transform.parent.gameObject.SetActive(true);
+                int shownCount = 0;
+                int tagValue = task.TaskTagValue;
+                // Tag type 1 tracks the VIP shown count; any other tag type tracks the super
+                // burger shown count.
+                if (task.TaskTagType == 1)
+                {
+                    GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
+                        typeof(Sprite),
+                        new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgIcon.sprite = (Sprite) asset; }
+                        )
+                    );
+                    shownCount = GameEntry.PersistentData.GetVipShownCount();
+                }
+                else
+                {
+                    GameEntry.Resource.LoadAsset(AssetUtility.GetUITextureAssets(task.TaskIcon),
+                        typeof(Sprite),
+                        new LoadAssetCallbacks((assetName, asset, duration, userData) => { ImgIcon.sprite = (Sprite) asset; }
+                        )
+                    );
+
+                    shownCount = GameEntry.PersistentData.GetSuperBurgerShownCnt();
+                }
+
+                if (shownCount >= tagValue)
+                {
+                    Slider.value = 1;
+                    progressText.text = string.Format("{0}/{1}", tagValue, tagValue);
+                    EnableButton();
+                }
+                else
+                {
+                    LockedPanel.SetActive(true);
+                    BtnGet.gameObject.SetActive(false);
+                    Slider.value = (float) shownCount / (float) tagValue;
+                    progressText.text = string.Format("{0}/{1}", shownCount, tagValue);
                     BtnGet.interactable = false;
                 }
 
@@ -298,8 +298,7 @@ namespace SynoMex
             // Removing old listeners first stops a reused row from firing one claim per earlier
             // SetData call.
             BtnGet.onClick.RemoveAllListeners();
-            var t = BtnGet.GetComponentInChildren<Text>();
-            t.text = LocalizeFormatHelper.GetLocalizedString("Button_Claim");
+            BtnGet.GetComponentInChildren<Text>().text = LocalizeFormatHelper.GetLocalizedString("Button_Claim");
             BtnGet.onClick.AddListener(() =>
             {    
                 // Disabled at once so a second tap during the animation cannot fire the claim
@@ -312,10 +311,10 @@ namespace SynoMex
                     an.DORewind();
                 }
                 
-                var mda = GetComponent<DG.Tweening.DOTweenAnimation>();
+                var zoomAnimation = GetComponent<DG.Tweening.DOTweenAnimation>();
                 // The claim event fires only when the row's tween completes, so the reward is
                 // granted after the zoom animation and not on the tap.
-                mda.tween.OnComplete(() =>
+                zoomAnimation.tween.OnComplete(() =>
                 {
                     var e = ReferencePool.Acquire<TaskItemEvent>();
                     // Uses mTask, the goal held when the animation ends, not a value captured when
@@ -323,7 +322,7 @@ namespace SynoMex
                     e.Task = mTask;
                     GameEntry.Event.Fire(this, e);
                 });
-                mda.DOPlayById("Task_Zoom");
+                zoomAnimation.DOPlayById("Task_Zoom");
                 
             });
         }
@@ -338,8 +337,8 @@ namespace SynoMex
             LockedPanel.SetActive(false);
             BtnGet.gameObject.SetActive(true);
             BtnGet.interactable = true;
-            var dda = BtnGet.gameObject.GetComponent<DG.Tweening.DOTweenAnimation>();
-            dda.DOPlayById("Button_Zoom");
+            var buttonAnimation = BtnGet.gameObject.GetComponent<DG.Tweening.DOTweenAnimation>();
+            buttonAnimation.DOPlayById("Button_Zoom");
         }
 
         /// <summary>
