@@ -77,8 +77,8 @@ namespace SynoMex
             base.OnOpen(userData);
 
             int state = (int)userData;
-            DOTweenAnimation A = GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_In");
-            A.DORestartById("Shadow_In");
+            DOTweenAnimation shadowIn = GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_In");
+            shadowIn.DORestartById("Shadow_In");
 
             DRChallenge CurrChallenge = DRChallenge.CurrentChallenge();
             PanelWin.SetActive(false);
@@ -101,15 +101,15 @@ namespace SynoMex
                 PanelFrame.SetActive(false);
                 PanelVictory.SetActive(true);
 
-                DOTweenAnimation A1 = PanelVictory.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_WinIn");
-                A1.DORestartById("Frame_WinIn");
+                DOTweenAnimation winIn = PanelVictory.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_WinIn");
+                winIn.DORestartById("Frame_WinIn");
             }
             else if (state == 3)
             {
                 ImageLose.SetActive(true);
                 PanelWin.SetActive(false);
-                DOTweenAnimation A1 = ImageLose.GetComponent<DOTweenAnimation>();
-                A1.DORestartById("Lose_Zoom");
+                DOTweenAnimation loseZoom = ImageLose.GetComponent<DOTweenAnimation>();
+                loseZoom.DORestartById("Lose_Zoom");
                 SetupCDMode();
             }
 
@@ -137,9 +137,9 @@ namespace SynoMex
             {
                 PanelBigBoss.SetActive(true);
                 PanelSmallBoss.SetActive(false);
-                GameEntry.Resource.LoadAsset(AssetUtility.GetUIBossAssets(CurrChallenge.UIPrefab), typeof(GameObject), new LoadAssetCallbacks((a, b, c, d) =>
+                GameEntry.Resource.LoadAsset(AssetUtility.GetUIBossAssets(CurrChallenge.UIPrefab), typeof(GameObject), new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                 {
-                    DynBoss = GameObject.Instantiate((GameObject)b, BigBossImage.transform);
+                    DynBoss = GameObject.Instantiate((GameObject)asset, BigBossImage.transform);
                     BigBossImage.GetComponent<DOTweenAnimation>().DOPlayById("Boss_show");
                 }));
 
@@ -148,9 +148,9 @@ namespace SynoMex
             {
                 PanelBigBoss.SetActive(false);
                 PanelSmallBoss.SetActive(true);
-                GameEntry.Resource.LoadAsset(AssetUtility.GetUIBossAssets(CurrChallenge.UIPrefab), typeof(GameObject), new LoadAssetCallbacks((a, b, c, d) =>
+                GameEntry.Resource.LoadAsset(AssetUtility.GetUIBossAssets(CurrChallenge.UIPrefab), typeof(GameObject), new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                 {
-                    DynBoss = GameObject.Instantiate((GameObject)b, SmallBossImage.transform);
+                    DynBoss = GameObject.Instantiate((GameObject)asset, SmallBossImage.transform);
                     var ani = PanelSmallBoss.GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Table_show");
                     ani.DOPlayById("Table_show");
                 }));
@@ -175,15 +175,15 @@ namespace SynoMex
             {
                 PanelCoin.SetActive(true);
                 PanelDiamond.SetActive(true);
-                foreach(var ii in rewards)
+                foreach(var reward in rewards)
                 {
-                    if (ii.First == RewardType.Coin)
+                    if (reward.First == RewardType.Coin)
                     {
-                        CoinText.text = ii.Second.CustomString();
+                        CoinText.text = reward.Second.CustomString();
                     }
-                    else if (ii.First == RewardType.Diamond)
+                    else if (reward.First == RewardType.Diamond)
                     {
-                        DiamondText.text = ii.Second.CustomString();
+                        DiamondText.text = reward.Second.CustomString();
                     }
                 }
             }
@@ -258,10 +258,10 @@ namespace SynoMex
         {
             DateTime prevTime = GameEntry.PersistentData.GetPrevBossTime();
             int coldTime = 300;
-            DRParam pr = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Challenge_ColdTime");
-            if (pr != null)
+            DRParam param = GameEntry.DataTable.GetDataTable<DRParam>().GetDataRow(p => p.Name == "Challenge_ColdTime");
+            if (param != null)
             {
-                coldTime = int.Parse(pr.Value);
+                coldTime = int.Parse(param.Value);
             }
             double seconds = (DateTime.Now - prevTime).TotalSeconds;
             if (seconds > coldTime)
@@ -283,8 +283,7 @@ namespace SynoMex
         {
             while(seconds > 0)
             {
-                string text = String.Format("{0:D2}:{1:D2}", seconds / 60, seconds % 60);
-                CDText.text = text;
+                CDText.text = String.Format("{0:D2}:{1:D2}", seconds / 60, seconds % 60);
                 --seconds;
                 yield return new WaitForSeconds(1f);
             }
@@ -295,8 +294,8 @@ namespace SynoMex
         private void AnimateClose(int flag = 0)
         {
 
-            DOTweenAnimation A = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_Out");
-            A.tween.OnComplete(()=>
+            DOTweenAnimation shadowOut = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Shadow_Out");
+            shadowOut.tween.OnComplete(()=>
             {
                 Close();
                 if (flag == 1)
@@ -312,12 +311,12 @@ namespace SynoMex
                     GameEntry.Event.Fire(this, e);
                 }
             });
-            DOTweenAnimation A1 = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_ContentOut");
-            A1.DORestartById("Frame_ContentOut");
+            DOTweenAnimation contentOut = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_ContentOut");
+            contentOut.DORestartById("Frame_ContentOut");
             if (flag == 2)
             {
-                DOTweenAnimation A2 = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_WinOut");
-                A2.DORestartById("Frame_WinOut");
+                DOTweenAnimation winOut = GetComponentsInChildren<DOTweenAnimation>().FirstOrDefault(p => p.id == "Frame_WinOut");
+                winOut.DORestartById("Frame_WinOut");
             }
         }
 
@@ -329,10 +328,10 @@ namespace SynoMex
         protected override void OnClose(object userData)
         {
             base.OnClose(userData);
-            DOTweenAnimation[] ALL_ANI = GetComponentsInChildren<DOTweenAnimation>(true);
-            foreach (var A in ALL_ANI)
+            DOTweenAnimation[] allAnimations = GetComponentsInChildren<DOTweenAnimation>(true);
+            foreach (var anim in allAnimations)
             {
-                A.DORewind();
+                anim.DORewind();
             }
             //dynamic object destroy
             if(DynBoss != null)
