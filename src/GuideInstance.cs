@@ -73,7 +73,7 @@ namespace SynoMex
         /// <summary>
         /// 引导逻辑变量1
         /// </summary>
-        private int _Param_1 = 0;
+        private int _CheckOutCount = 0;
         private readonly Dictionary<GuideStepEnum, GameObject> _GameObjects = new Dictionary<GuideStepEnum, GameObject>();
 
 
@@ -287,16 +287,16 @@ namespace SynoMex
         {
             // Counts checkouts since Start. Both checks use equality, so they fire only when the
             // count is exactly 1 or exactly 3.
-            _Param_1 ++;
+            _CheckOutCount ++;
             
             if (!HasPassGuide(GuideStepEnum.ClickSpeedUp)
-                && _Param_1 == 3)
+                && _CheckOutCount == 3)
             {
                 PassGuide(GuideStepEnum.ClickSpeedUp);
                 
             }
             if (!HasPassGuide(GuideStepEnum.DrinkLevelUp)
-                && _Param_1 == 1)
+                && _CheckOutCount == 1)
             {
                 // The DrinkLevelUp hand points at station 0.
                 _CreateGuideHandFormWorkStation(GuideStepEnum.DrinkLevelUp
@@ -402,19 +402,19 @@ namespace SynoMex
             UIForm form = GameEntry.UI.GetUIForm(uiFormId);
             RectTransform node = form.transform.Find(nodeName).GetComponent<RectTransform>();
 
-            Canvas _Canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
+            Canvas canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
 
             // The asset loads asynchronously. The hand is placed in the callback using the node's
             // position at that moment.
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("Guide_Hand")
-                , new LoadAssetCallbacks((a, b, c, d) =>
+                , new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                 {
                     // A step passed while the hand was loading gets no hand.
                     if (HasPassGuide(stepEnum))
                     {
                         return;
                     }
-                    GameObject prefab = b as GameObject;
+                    GameObject prefab = asset as GameObject;
                     GameObject go = Object.Instantiate(prefab);
                     
                     // As a sibling, the node's local position is copied plus the offset. Otherwise
@@ -454,10 +454,10 @@ namespace SynoMex
         {
             UIForm form = GameEntry.UI.GetUIForm(uiFormId);
             WorkStation station = _procedureMain.GetGameBackground().GetWorkStation(workStationId);
-            Canvas _Canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
+            Canvas canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
             // The offset is scaled by the canvas scale factor, which has no effect while callers
             // pass zero.
-            offset *= _Canvas.scaleFactor;
+            offset *= canvas.scaleFactor;
             
             //得到对应的点在world上的position
             Vector3 pos = Vector3.zero;
@@ -474,28 +474,28 @@ namespace SynoMex
                 pos = station.UnlockButton.transform.position;
             }
             //将new world position 转化到 viewport
-            Vector3 pos1 = Camera.main.WorldToViewportPoint(pos);
+            Vector3 screenPos = Camera.main.WorldToViewportPoint(pos);
             // Viewport values from 0 to 1 are multiplied by the canvas pixel size to get screen
             // pixels. For example, (0.5, 0.25) on a 1080x1920 canvas gives (540, 480). This lines
             // up as a world position on a screen-space overlay canvas.
-            pos1.x *= _Canvas.pixelRect.width;
-            pos1.y *= _Canvas.pixelRect.height;
+            screenPos.x *= canvas.pixelRect.width;
+            screenPos.y *= canvas.pixelRect.height;
 
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("Guide_Hand")
-                , new LoadAssetCallbacks((a, b, c, d) =>
+                , new LoadAssetCallbacks((assetName, asset, duration, userData) =>
                 {
                     if (HasPassGuide(stepEnum))
                     {
                         return;
                     }
-                    GameObject prefab = b as GameObject;
+                    GameObject prefab = asset as GameObject;
                     GameObject go = Object.Instantiate(prefab);
                     
 
                 go.transform.SetParent(form.transform, false);
-                    // pos1 is taken before the load starts, so the hand does not follow a station
-                    // that moves during loading.
-                    go.transform.position = pos1 + offset;
+                    // screenPos is taken before the load starts, so the hand does not follow a
+                    // station that moves during loading.
+                    go.transform.position = screenPos + offset;
                     
                     if (_GameObjects.ContainsKey(stepEnum))
                     {
