@@ -51,7 +51,7 @@ namespace SynoMex
             CloseButton.onClick.RemoveAllListeners();
             CloseButton.onClick.AddListener(() =>
             {
-                GameEntry.Sound.PlaySound(5);
+                GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
 
                 Close();
             });
@@ -64,24 +64,24 @@ namespace SynoMex
             // Loading is asynchronous, so the arrays stay null-filled until the callbacks run; a
             // load that completes after this opening was closed makes no effect.
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_GetReward_Coin"), new LoadAssetCallbacks(
-                    (a, b, c, d) =>
+                    (assetName, asset, duration, userData) =>
                     {
                         if (!Available || effects != coinEffects)
                             return;
-                        coinEffects[0] = Object.Instantiate((GameObject)b, transform);
-                        coinEffects[1] = Object.Instantiate((GameObject)b, transform);
-                        coinEffects[2] = Object.Instantiate((GameObject)b, transform);
+                        coinEffects[0] = Object.Instantiate((GameObject)asset, transform);
+                        coinEffects[1] = Object.Instantiate((GameObject)asset, transform);
+                        coinEffects[2] = Object.Instantiate((GameObject)asset, transform);
                     }
                   ));
 
             GameEntry.Resource.LoadAsset(AssetUtility.GetEffectAssets("P_GetReward_Diamond"), new LoadAssetCallbacks(
-                    (a, b, c, d) =>
+                    (assetName, asset, duration, userData) =>
                     {
                         if (!Available || effects != coinEffects)
                             return;
-                        diamondEffects[0] = Object.Instantiate((GameObject)b, transform);
-                        diamondEffects[1] = Object.Instantiate((GameObject)b, transform);
-                        diamondEffects[2] = Object.Instantiate((GameObject)b, transform);
+                        diamondEffects[0] = Object.Instantiate((GameObject)asset, transform);
+                        diamondEffects[1] = Object.Instantiate((GameObject)asset, transform);
+                        diamondEffects[2] = Object.Instantiate((GameObject)asset, transform);
                     }
                    ));
         }
@@ -170,7 +170,7 @@ namespace SynoMex
             return obj;
         }
 
-        protected void SetDiamondEffectPosition(Transform transform, RectTransform tt)
+        protected void SetDiamondEffectPosition(Transform transform, RectTransform target)
         {
             var effect = PickDiamondEffect();
             if (effect != null)
@@ -178,17 +178,17 @@ namespace SynoMex
                 effect.transform.position = transform.position;
                 // The target is shared by coin and diamond effects. The last Set call wins for the
                 // next Play.
-                tagTransform = tt;
+                tagTransform = target;
             }
         }
 
-        protected void SetCoinEffectPosition(Transform transform, RectTransform tt)
+        protected void SetCoinEffectPosition(Transform transform, RectTransform target)
         {
             var effect = PickCoinEffect();
             if (effect != null)
             {
                 effect.transform.position = transform.position;
-                tagTransform = tt;
+                tagTransform = target;
             }
         }
 
@@ -200,7 +200,7 @@ namespace SynoMex
             {
                 var par = effect.GetComponent<ParMove>();
                 par.Play(tagTransform);
-                PlaySound(1);
+                PlaySound(Constant.Sound.GotDiamond);
             }
 
             // This reads the count before the new total is stored. The coroutine needs it as the
@@ -271,7 +271,7 @@ namespace SynoMex
                     var par = effect.GetComponent<ParMove>();
                     par.Play(tagTransform);
                 }
-                PlaySound(11);
+                PlaySound(Constant.Sound.TaskCoin);
             }
 
             var coinCount = GameEntry.PersistentData.GetCoinCount();
