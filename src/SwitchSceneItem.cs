@@ -176,9 +176,9 @@ namespace SynoMex
                 RightLockPanel.SetActive(true);
 
                 PanelMenu.SetActive(false);
-                var localCont = LocalizeFormatHelper.GetLocalizedString("Level_Level");
-                TitleLevelText.text = LocalizeFormatHelper.FormatValue(localCont,mScene.Level);
-                LevelText.text = LocalizeFormatHelper.FormatValue(localCont, mScene.Level);
+                var levelFormat = LocalizeFormatHelper.GetLocalizedString("Level_Level");
+                TitleLevelText.text = LocalizeFormatHelper.FormatValue(levelFormat,mScene.Level);
+                LevelText.text = LocalizeFormatHelper.FormatValue(levelFormat, mScene.Level);
                 TitleLevelText.gameObject.SetActive(false);
                 LevelText.gameObject.SetActive(false);
             
@@ -261,8 +261,8 @@ namespace SynoMex
             
                 // A locked scene's name is tinted grey-blue; SetupUnlockMode recolours it once the
                 // scene is unlocked.
-                ColorUtility.TryParseHtmlString("#648698",out var tColor);
-                SceneNameText.color = tColor;
+                ColorUtility.TryParseHtmlString("#648698",out var lockedColor);
+                SceneNameText.color = lockedColor;
             
             }
             else
@@ -294,7 +294,7 @@ namespace SynoMex
                 GoldenBoxButton.transform.parent.gameObject.SetActive(false);
                 GoldenBoxOpen.SetActive(true);
 
-                GameEntry.Sound.PlaySound(5);
+                GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
                 var eventArg = ReferencePool.Acquire<SceneItemEvent>();
                 eventArg.EventType =SceneItemEvent.SceneItemEventType.GetReward;
                 // This expects exactly one treasure row per scene and chest type; the form handler
@@ -317,7 +317,7 @@ namespace SynoMex
                 SilverBoxButton.transform.parent.gameObject.SetActive(false);
                 SilverBoxOpen.SetActive(true);
 
-                GameEntry.Sound.PlaySound(5);
+                GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
                 var eventArg = ReferencePool.Acquire<SceneItemEvent>();
                 eventArg.EventType =SceneItemEvent.SceneItemEventType.GetReward;
                 var reward = GameEntry.DataTable.GetDataTable<DRTreasure>()
@@ -336,7 +336,7 @@ namespace SynoMex
                 CopperBoxButton.transform.parent.gameObject.SetActive(false);
                 CopperBoxOpen.SetActive(true);
 
-                GameEntry.Sound.PlaySound(5);
+                GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
                 var eventArg = ReferencePool.Acquire<SceneItemEvent>();
                 eventArg.EventType =SceneItemEvent.SceneItemEventType.GetReward;
                 var reward = GameEntry.DataTable.GetDataTable<DRTreasure>()
@@ -407,10 +407,10 @@ namespace SynoMex
                     {
                         // The star thresholds 7, 15 and 23 unlock the copper, silver and golden
                         // chests in turn. At 23 stars or more, all three are evaluated.
-                        var result = Global.StarCount(mScene.Id);
+                        var starCount = Global.StarCount(mScene.Id);
                         UnlockWSCountText.text = $"{UnlockWorkStationCount()}/6";
-                        StarCountText.text = $"{result}/23";
-                        if (result >= 23)
+                        StarCountText.text = $"{starCount}/23";
+                        if (starCount >= 23)
                         {
 
                             var gotBox = GameEntry.PersistentData.GotBoxReward((int)TreasureType.Golden, mScene.Id);
@@ -420,8 +420,8 @@ namespace SynoMex
                                 // This assumes the chest has a DOTweenAnimation with this id; if
                                 // it does not, FirstOrDefault returns null and the next call
                                 // throws.
-                                var current = GoldenBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL3");
-                                current.DOPlayById("Treasure_RotateL3");
+                                var rotate = GoldenBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL3");
+                                rotate.DOPlayById("Treasure_RotateL3");
                             }
 
                             
@@ -431,8 +431,8 @@ namespace SynoMex
                             gotBox = GameEntry.PersistentData.GotBoxReward((int)TreasureType.Silver, mScene.Id);
                             if (!gotBox)
                             {
-                                var current = SilverBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL2");
-                                current.DOPlayById("Treasure_RotateL2");
+                                var rotate = SilverBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL2");
+                                rotate.DOPlayById("Treasure_RotateL2");
                             }
                             SilverBoxButton.interactable = !gotBox;
                             SilverBoxOpen.SetActive(gotBox);
@@ -441,15 +441,15 @@ namespace SynoMex
                             gotBox = GameEntry.PersistentData.GotBoxReward((int)TreasureType.Copper, mScene.Id);
                             if (!gotBox)
                             {
-                                var current = CopperBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL");
-                                current.DOPlayById("Treasure_RotateL");
+                                var rotate = CopperBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL");
+                                rotate.DOPlayById("Treasure_RotateL");
                             }
                             CopperBoxButton.interactable = !gotBox;
                             CopperBoxOpen.SetActive(gotBox);
                             CopperBoxButton.transform.parent.gameObject.SetActive(!gotBox);
 
                         }
-                        else if (result >= 15)
+                        else if (starCount >= 15)
                         {
                             // At 15 to 22 stars, gold stays disabled, but its container is not
                             // hidden here.
@@ -458,8 +458,8 @@ namespace SynoMex
                             var gotBox = GameEntry.PersistentData.GotBoxReward((int)TreasureType.Silver, mScene.Id);
                             if (!gotBox)
                             {
-                                var current = SilverBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL2");
-                                current.DOPlayById("Treasure_RotateL2");
+                                var rotate = SilverBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL2");
+                                rotate.DOPlayById("Treasure_RotateL2");
                             }
                             SilverBoxButton.interactable = !gotBox;
                             SilverBoxOpen.SetActive(gotBox);
@@ -469,15 +469,15 @@ namespace SynoMex
                             gotBox = GameEntry.PersistentData.GotBoxReward((int)TreasureType.Copper, mScene.Id);
                             if (!gotBox)
                             {
-                                var current = CopperBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL");
-                                current.DOPlayById("Treasure_RotateL");
+                                var rotate = CopperBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL");
+                                rotate.DOPlayById("Treasure_RotateL");
                             }
                             
                             CopperBoxButton.interactable = !gotBox;
                             CopperBoxOpen.SetActive(gotBox);
                             CopperBoxButton.transform.parent.gameObject.SetActive(!gotBox);
                         }
-                        else if (result >= 7)
+                        else if (starCount >= 7)
                         {
                             GoldenBoxButton.interactable = false;
                             GoldenBoxOpen.SetActive(false);
@@ -486,8 +486,8 @@ namespace SynoMex
                             var gotBox = GameEntry.PersistentData.GotBoxReward((int)TreasureType.Copper, mScene.Id);
                             if (!gotBox)
                             {
-                                var current = CopperBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL");
-                                current.DOPlayById("Treasure_RotateL");
+                                var rotate = CopperBoxButton.gameObject.GetComponents<DOTweenAnimation>().FirstOrDefault(p => p.id == "Treasure_RotateL");
+                                rotate.DOPlayById("Treasure_RotateL");
                             }
                             
                             CopperBoxButton.interactable = !gotBox;
@@ -542,7 +542,7 @@ namespace SynoMex
 
             ItemButton.onClick.AddListener(() =>
             {
-                GameEntry.Sound.PlaySound(5);
+                GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
             
                 if (mScene != null)
                 {
@@ -574,7 +574,7 @@ namespace SynoMex
 
                 button.onClick.AddListener(() =>
                 {
-                    GameEntry.Sound.PlaySound(5);
+                    GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
                     var count = GameEntry.PersistentData.GetCoinCount();
 
                     // Only the balance is checked here; the form deducts the coins when it handles
@@ -618,7 +618,7 @@ namespace SynoMex
                 button.onClick.AddListener(() =>
                 {
                 
-                    GameEntry.Sound.PlaySound(5);
+                    GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
                     int count = GameEntry.PersistentData.GetDiamondCount();
                     // This is recomputed at click time rather than read from the label, so the
                     // price charged matches what the form deducts.
@@ -661,7 +661,7 @@ namespace SynoMex
 
                 button.onClick.AddListener(() =>
                 {
-                    GameEntry.Sound.PlaySound(5);
+                    GameEntry.Sound.PlaySound(Constant.Sound.ButtonTap);
 
                     var current = GameEntry.PersistentData.GetWatchUnlockAdCount(mScene.Id);
                     // Once enough ads have been watched, further clicks do nothing.
