@@ -39,8 +39,8 @@ namespace SynoMex
             itemLoaded = 0;
             Items = new ArrayList(10);
             GameEntry.Event.Subscribe(SceneItemEvent.EventId, OnItemEvent);
-            var items = GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows();
-            foreach (var item in items)
+            var scenes = GameEntry.DataTable.GetDataTable<DRScene>().GetAllDataRows();
+            foreach (var scene in scenes)
             {
                 
                 // Each row loads asynchronously, so rows may be added in completion order rather
@@ -52,11 +52,11 @@ namespace SynoMex
                     {
                         if (!Available || rows != Items)
                             return;
-                        GameObject go = (GameObject)Instantiate(asset as GameObject,ScrollView.content);
-                        var switchScene = go.GetComponent<SwitchSceneItem>();
+                        GameObject go = Instantiate(asset as GameObject,ScrollView.content);
+                        var sceneItem = go.GetComponent<SwitchSceneItem>();
                         // SetData runs right after Instantiate, but Start runs later, so the
                         // unlock buttons get their listeners only after the data is bound.
-                        switchScene.SetData(item.Id);
+                        sceneItem.SetData(scene.Id);
                         Items.Add(go);
                         
                         
@@ -123,17 +123,17 @@ namespace SynoMex
         {
     
             // Subscribing by EventId means this form handles SceneItemEvents from any sender.
-            var ne = ( SceneItemEvent)e;
+            var itemEvent = ( SceneItemEvent)e;
 
 
-            ObjectPair objType = null;
-            if (ne.EventData is ObjectPair)
+            ObjectPair pair = null;
+            if (itemEvent.EventData is ObjectPair)
             {
-                objType = (ObjectPair) ne.EventData;
+                pair = (ObjectPair) itemEvent.EventData;
             }
 
             var  sdkManager = Global.SDKManager.GetComponent<HBSDKManager>();
-            switch (ne.EventType)
+            switch (itemEvent.EventType)
             {
                 case SceneItemEvent.SceneItemEventType.GetReward:
                 {
@@ -143,8 +143,8 @@ namespace SynoMex
              
                     // GetReward always carries an ObjectPair of the scene id and its DRTreasure
                     // row. A null row from a missing table entry throws at the TreasureType read.
-                    var sceneId =  (int) objType.First;
-                    var reward = (DRTreasure) objType.Second;
+                    var sceneId =  (int) pair.First;
+                    var reward = (DRTreasure) pair.Second;
                 
                     // The claim is persisted before the diamonds are granted.
                     GameEntry.PersistentData.SetBoxReward((int)reward.TreasureType, sceneId);
@@ -155,7 +155,7 @@ namespace SynoMex
                      
                     if (reward.RewardType == RewardType.Diamond)
                     {
-                        PlaySound(1);
+                        PlaySound(Constant.Sound.GotDiamond);
                         GameEntry.UI.OpenUIForm(UIFormId.TipMessageForm,new ObjectPair(false,reward.RewardValue));
                      
                      
@@ -183,11 +183,11 @@ namespace SynoMex
                     break;
                 case SceneItemEvent.SceneItemEventType.UnlockByAd:
                 {
-                    PlaySound(7);
-                    GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
+                    PlaySound(Constant.Sound.SceneUnlcok);
+                    GameEntry.PersistentData.SetLevelLockState((int)pair.First, false);
                     
                     sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
-                    sdkManager.SceneUnlock.scene = (int)objType.First;
+                    sdkManager.SceneUnlock.scene = (int)pair.First;
                     sdkManager.SceneUnlock.method = "AD";
                     sdkManager.SendEvent(SDKStatisticsEventType.SceneUnlock);
                     
@@ -195,16 +195,16 @@ namespace SynoMex
                     break;
                 case SceneItemEvent.SceneItemEventType.UnlockByCoins:
                 {
-                    PlaySound(7); 
-                    GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
+                    PlaySound(Constant.Sound.SceneUnlcok); 
+                    GameEntry.PersistentData.SetLevelLockState((int)pair.First, false);
                     // The coin price is a BigInteger and is deducted as a negative amount.
-                    AddCoins(-(BigInteger)objType.Second,false);
+                    AddCoins(-(BigInteger)pair.Second,false);
                     var spent = ReferencePool.Acquire<CommonEvent>();
                     spent.EventType = CommonEventType.CoinsSpent;
                     GameEntry.Event.Fire(this, spent);
                     
                     sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
-                    sdkManager.SceneUnlock.scene = (int)objType.First;
+                    sdkManager.SceneUnlock.scene = (int)pair.First;
                     sdkManager.SceneUnlock.method = "coins";
                     sdkManager.SendEvent(SDKStatisticsEventType.SceneUnlock);
                 }
@@ -212,14 +212,14 @@ namespace SynoMex
                 
                 case SceneItemEvent.SceneItemEventType.UnlockByDiamond:
                 {
-                    PlaySound(7);
-                    GameEntry.PersistentData.SetLevelLockState((int)objType.First, false);
+                    PlaySound(Constant.Sound.SceneUnlcok);
+                    GameEntry.PersistentData.SetLevelLockState((int)pair.First, false);
                     // Diamonds are subtracted here; the item has only checked that the balance is
                     // sufficient.
-                    AddDiamond(-((int)objType.Second));
+                    AddDiamond(-((int)pair.Second));
                     
                     sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
-                    sdkManager.SceneUnlock.scene = (int)objType.First;
+                    sdkManager.SceneUnlock.scene = (int)pair.First;
                     sdkManager.SceneUnlock.method = "diamonds";
                     sdkManager.SendEvent(SDKStatisticsEventType.SceneUnlock);
                     
@@ -230,9 +230,9 @@ namespace SynoMex
                 case SceneItemEvent.SceneItemEventType.SwitchScene:
                 {
 
-                    // SwitchScene carries a bare int, not an ObjectPair, so objType is null in
+                    // SwitchScene carries a bare int, not an ObjectPair, so pair is null in
                     // this case.
-                    int id = (int) ne.EventData;
+                    int id = (int) itemEvent.EventData;
 
                     // Picking the current scene only closes the form, and no switch event is
                     // raised.
@@ -245,7 +245,7 @@ namespace SynoMex
                         var eventArg = ReferencePool.Acquire<CommonEvent>();
                         eventArg.EventType =CommonEventType.SwitchScene;
 
-                        eventArg.ExtraData = ne.EventData;
+                        eventArg.ExtraData = itemEvent.EventData;
                         GameEntry.Event.Fire(this, eventArg);   
                         Close();
                     }
