@@ -20,7 +20,7 @@ namespace SynoMex
 
         /// <summary>
         /// Keyed by task type cast to int (1 to 4); the claim handler looks rows up and removes
-        /// them with the same key, so the numbers added in OnOpen must match the TaskType values.
+        /// them with the same key, so OnOpen adds each row under its TaskType value.
         /// </summary>
         private Dictionary<int, GameObject> Items;
 
@@ -54,7 +54,7 @@ namespace SynoMex
                 // after this opening was closed makes no row.
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Task"),
                     new LoadAssetCallbacks(
-                        (assetName, asset, duration, o1) =>
+                        (assetName, asset, duration, userData) =>
                         {
                             if (!Available || rows != Items)
                                 return;
@@ -63,7 +63,7 @@ namespace SynoMex
                             item.SetData(playerLevelTask);
                             // Dictionary.Add throws on a duplicate key, so each task type may have
                             // only one row while the form is open.
-                            Items.Add(1, go);
+                            Items.Add((int) TaskType.PlayerLevelTask, go);
                             //引导
                             var component =
 	                            ReferencePool.Acquire<SendToGuideSystemEvent>();
@@ -81,14 +81,14 @@ namespace SynoMex
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Task"),
                     new LoadAssetCallbacks(
-                        (assetName, asset, duration, o1) =>
+                        (assetName, asset, duration, userData) =>
                         {
                             if (!Available || rows != Items)
                                 return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(updateLevelTask);
-                            Items.Add(2, go);
+                            Items.Add((int) TaskType.FunctionLevelTask, go);
                         }
                     )
                 );
@@ -100,14 +100,14 @@ namespace SynoMex
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Task"),
                     new LoadAssetCallbacks(
-                        (assetName, asset, duration, o1) =>
+                        (assetName, asset, duration, userData) =>
                         {
                             if (!Available || rows != Items)
                                 return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(drinkLevelTask);
-                            Items.Add(3, go);
+                            Items.Add((int) TaskType.DrinkLevelTask, go);
                         }
                     )
                 );
@@ -119,14 +119,14 @@ namespace SynoMex
             {
                 GameEntry.Resource.LoadAsset(AssetUtility.GetUIItemAssets("Item_Task"),
                     new LoadAssetCallbacks(
-                        (assetName, asset, duration, o1) =>
+                        (assetName, asset, duration, userData) =>
                         {
                             if (!Available || rows != Items)
                                 return;
                             var go = GameObject.Instantiate((GameObject) asset, ScrollView.content);
                             var item = go.GetComponent<TaskListItem>();
                             item.SetData(specialTask);
-                            Items.Add(4, go);
+                            Items.Add((int) TaskType.SpecialTask, go);
                         }
                     )
                 );
