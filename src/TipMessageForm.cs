@@ -105,9 +105,9 @@ namespace SynoMex
 
         protected void StartAnimation()
         {
-            var dToAnims = GetComponentsInChildren<DG.Tweening.DOTweenAnimation>();
+            var anims = GetComponentsInChildren<DG.Tweening.DOTweenAnimation>();
             // The play call is made only when a child has the "Tips_In" id.
-            var anim = dToAnims.FirstOrDefault(p => { return p.id.Equals("Tips_In"); });
+            var anim = anims.FirstOrDefault(p => { return p.id.Equals("Tips_In"); });
             if (anim)
             {
                 anim.DOPlayById("Tips_In");
