@@ -80,7 +80,7 @@ namespace SynoMex
             IsOnTray = false;
             _isFull = false;
             IsSuper = false;
-            // Clearing Material forces SetupBottole to reload sprites and colour even when the
+            // Clearing Material forces SetupBottle to reload sprites and colour even when the
             // level matches the previous show.
             Material = null;
             IsReady = false;
@@ -90,13 +90,13 @@ namespace SynoMex
             int currentLevel = GameEntry.PersistentData.GetCurrentLevel();
             
             Drink = GameEntry.DataTable.GetDataTable<DRDrink>().GetDataRow(data.DrinkId);
-            SetupBottole();
+            SetupBottle();
             
             PlateShownEvent plateShownEvent = ReferencePool.Acquire<PlateShownEvent>();
             GameEntry.Event.Fire(this, plateShownEvent);
         }
 
-        public void SetupBottole(bool changeBottle = false)
+        public void SetupBottle(bool changeBottle = false)
         {
 
             _level = GameEntry.PersistentData.GetDrinkLevel(Drink.Id);
@@ -369,7 +369,7 @@ namespace SynoMex
         {
             IsSuper = true;
             Drink = drink;
-            SetupBottole();
+            SetupBottle();
         }
 
         public Vector2 Size

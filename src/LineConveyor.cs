@@ -66,7 +66,7 @@ namespace SynoMex
                 {
                     if (!bottle.IsFull)
                     {
-                        bottle.SetupBottole(true);
+                        bottle.SetupBottle(true);
                     }
                 }
             }

@@ -209,7 +209,7 @@ namespace SynoMex
                         // A bottle that is not yet full is rebuilt with the new star's look, and
                         // bottles on the conveyor are updated as well.
                         if(_bottle != null && !_bottle.IsFull) {
-                            _bottle.SetupBottole(false);
+                            _bottle.SetupBottle(false);
                         }
                         Conveyor.UpdateBottles();
 

@@ -65,7 +65,7 @@ namespace SynoMex.Tests
                 filling = GameEntry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<Bottle>().FirstOrDefault(b => b.IsFilling() && b.Value < 0.2f);
             filling.GetComponent<UnityEngine.SpriteRenderer>().sprite.rect = new UnityEngine.Rect(0, 0, 120, 300);
             filling.Material = null;
-            filling.SetupBottole();
+            filling.SetupBottle();
             float value = filling.Value;
             Player.Program.Wait(0.5f);
             Assert.Equal(0.5f / filling.Drink.GetMakingTimeByDrinkLevel(1), filling.Value - value, 2);
