@@ -26,7 +26,7 @@ namespace SynoMex
 {
     public class GameBackground : Entity
     {
-        private readonly List<LineConveyor> m_LineConvoyers = new List<LineConveyor>(6);
+        private readonly List<LineConveyor> m_LineConveyors = new List<LineConveyor>(6);
         private readonly List<WorkStation> m_WorkStations = new List<WorkStation>();
         private string WorkTableLockedFormat = "WorkTable_Locked";
         private string WorkTableOpenFormat = "WorkTable_Open";
@@ -343,7 +343,7 @@ namespace SynoMex
                     _unlockedWorkStationCount++;
                 }
             }
-            foreach (var item in m_LineConvoyers)
+            foreach (var item in m_LineConveyors)
             {
                 item.StartAdvBurger();
             }
@@ -410,7 +410,7 @@ namespace SynoMex
                 // Clearing the cache makes the next ShowSuperDrinkBottle pick a new random super
                 // drink.
                 _cachedSuperDrink = null;
-                foreach (var item in m_LineConvoyers)
+                foreach (var item in m_LineConveyors)
                 {
                     item.AdvBurgerEnd();
                 }
@@ -697,7 +697,7 @@ namespace SynoMex
             {
                 if (customer.IsVip)
                 {
-                    foreach (var item in m_LineConvoyers)
+                    foreach (var item in m_LineConveyors)
                     {
                         item.VipLeave();
                     }
@@ -730,7 +730,7 @@ namespace SynoMex
                     {
                         customer.WantBurgerCount = UnlockedWorkStationCount() * VipLevelupBurgerCnt;
                     }
-                    foreach (var item in m_LineConvoyers)
+                    foreach (var item in m_LineConveyors)
                     {
                         item.VipShown(customer.DRCustomer);
                     }
@@ -785,7 +785,7 @@ namespace SynoMex
                 Destroy(kvp.Value.Second);
             }
 
-            foreach (var item in m_LineConvoyers)
+            foreach (var item in m_LineConveyors)
             {
                 item.Hide();
             }
@@ -809,10 +809,10 @@ namespace SynoMex
                 m_WorkStations.Add((WorkStation)sender);
                 UpdateVipBurgerCnt();
             }
-            else if (backgroundEvent.EventType == BackEventType.LineConveyorReady && !m_LineConvoyers.Contains((LineConveyor)sender))
+            else if (backgroundEvent.EventType == BackEventType.LineConveyorReady && !m_LineConveyors.Contains((LineConveyor)sender))
             {
                 // A belt shown again with its background reports again; it is kept once.
-                m_LineConvoyers.Add((LineConveyor)sender);
+                m_LineConveyors.Add((LineConveyor)sender);
             }
         }
 
@@ -850,7 +850,7 @@ namespace SynoMex
             {
                 m_VerticalConveyor.Show();
             }
-            foreach (var item in m_LineConvoyers)
+            foreach (var item in m_LineConveyors)
             {
                 item.Show();
             }

@@ -122,7 +122,7 @@ namespace SynoMex.Tests
                 Player.Program.Wait(2);
             }
             var stall = Entry.Entity.GetAllLoadedEntities().Select(e => e.Logic).OfType<GameBackground>().Single();
-            var belts = (List<LineConveyor>)typeof(GameBackground).GetField("m_LineConvoyers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stall);
+            var belts = (List<LineConveyor>)typeof(GameBackground).GetField("m_LineConveyors", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stall);
             Assert.Equal(1, Entry.PersistentData.GetCurrentLevel());
             Assert.Equal(6, belts.Count);
             bool served = false;
