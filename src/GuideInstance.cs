@@ -215,7 +215,7 @@ namespace SynoMex
                     {
                         // Only the hand is removed. The step stays unpassed, so reopening the form
                         // shows the hand again.
-                        _DestoryGuideHand(GuideStepEnum.PlayerToTask_Done);
+                        _DestroyGuideHand(GuideStepEnum.PlayerToTask_Done);
                     }
                     break;
                 case GuideEventType.AdFormOpen:
@@ -234,7 +234,7 @@ namespace SynoMex
                 case GuideEventType.AdFormClose:
                     if (!HasPassGuide(GuideStepEnum.PlayerToAd))
                     {
-                        _DestoryGuideHand(GuideStepEnum.PlayerToAd_Done);
+                        _DestroyGuideHand(GuideStepEnum.PlayerToAd_Done);
                     }
                     break;
                 case GuideEventType.OpenWorkStation:
@@ -336,7 +336,7 @@ namespace SynoMex
                 {
                     if (_GameObjects.ContainsKey(GuideStepEnum.PlayerToAd))
                     {
-                        _DestoryGuideHand(GuideStepEnum.PlayerToAd);
+                        _DestroyGuideHand(GuideStepEnum.PlayerToAd);
                     }
                     PassGuide(GuideStepEnum.PlayerToAd);
                     PassGuide(GuideStepEnum.PlayerToAd_Done);
@@ -435,7 +435,7 @@ namespace SynoMex
                     // throw on a duplicate key.
                     if (_GameObjects.ContainsKey(stepEnum))
                     {
-                        _DestoryGuideHand(stepEnum);
+                        _DestroyGuideHand(stepEnum);
                         _GameObjects.Remove(stepEnum);
                     }
                     _GameObjects.Add(stepEnum, go);
@@ -499,7 +499,7 @@ namespace SynoMex
                     
                     if (_GameObjects.ContainsKey(stepEnum))
                     {
-                        _DestoryGuideHand(stepEnum);
+                        _DestroyGuideHand(stepEnum);
                         _GameObjects.Remove(stepEnum);
                     }
                     _GameObjects.Add(stepEnum, go);
@@ -509,7 +509,7 @@ namespace SynoMex
         /// 销毁引导手
         /// </summary>
         /// <param name="stepEnum"></param>
-        public void _DestoryGuideHand(GuideStepEnum stepEnum)
+        public void _DestroyGuideHand(GuideStepEnum stepEnum)
         {
             GameObject go = null;
             // A step with no hand is a no-op.
@@ -548,7 +548,7 @@ namespace SynoMex
             // The flag is saved and the hand removed before StepDone fires, so listeners already
             // see the step as passed.
             SetGuideState(stepEnum, true);
-            _DestoryGuideHand(stepEnum);
+            _DestroyGuideHand(stepEnum);
 
             var @event = ReferencePool.Acquire<GuideSystemToGameEvent>();
             @event.Type = GuideEventType.SystemToGame_StepDone;

@@ -181,7 +181,7 @@ public class ProcedureMain : ProcedureBase {
                     if (level > 2)
                         GuideInstance.Instance.PassGuide(GuideStepEnum.PlayerLevelTo3);
                     else
-                        GuideInstance.Instance._DestoryGuideHand(GuideStepEnum.PlayerLevelTo3);
+                        GuideInstance.Instance._DestroyGuideHand(GuideStepEnum.PlayerLevelTo3);
                 }
 
                 GuideInstance.Instance._CheckLevelUp();
