@@ -183,7 +183,7 @@ namespace SynoMex
                     break;
                 case SceneItemEvent.SceneItemEventType.UnlockByAd:
                 {
-                    PlaySound(Constant.Sound.SceneUnlcok);
+                    PlaySound(Constant.Sound.SceneUnlock);
                     GameEntry.PersistentData.SetLevelLockState((int)pair.First, false);
                     
                     sdkManager.SceneUnlock.level = GameEntry.PersistentData.GetPlayerLevel();
@@ -195,7 +195,7 @@ namespace SynoMex
                     break;
                 case SceneItemEvent.SceneItemEventType.UnlockByCoins:
                 {
-                    PlaySound(Constant.Sound.SceneUnlcok); 
+                    PlaySound(Constant.Sound.SceneUnlock); 
                     GameEntry.PersistentData.SetLevelLockState((int)pair.First, false);
                     // The coin price is a BigInteger and is deducted as a negative amount.
                     AddCoins(-(BigInteger)pair.Second,false);
@@ -212,7 +212,7 @@ namespace SynoMex
                 
                 case SceneItemEvent.SceneItemEventType.UnlockByDiamond:
                 {
-                    PlaySound(Constant.Sound.SceneUnlcok);
+                    PlaySound(Constant.Sound.SceneUnlock);
                     GameEntry.PersistentData.SetLevelLockState((int)pair.First, false);
                     // Diamonds are subtracted here; the item has only checked that the balance is
                     // sufficient.
