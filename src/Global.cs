@@ -99,7 +99,7 @@ namespace SynoMex
 
         public static bool GameStartEventSent = false;
         public static bool PlayDaySent { get; set; }
-        public static LoadingForm LoadingFrom;
+        public static LoadingForm LoadingForm;
 
         public static Dictionary<int, int> LevelPrevScore = new Dictionary<int, int>();
 

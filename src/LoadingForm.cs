@@ -1,7 +1,7 @@
 namespace SynoMex
 {
     /// <summary>
-    /// Loading screen form. Only its type is used (Global.LoadingFrom); nothing opens it.
+    /// Loading screen form. Only its type is used (Global.LoadingForm); nothing opens it.
     /// </summary>
     public class LoadingForm : UGuiForm
     {
