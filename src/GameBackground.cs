@@ -983,15 +983,15 @@ namespace SynoMex
                 // "sceneUpgrade".
                 if (flag == 0)
                 {
-                    sdk.IAdSouarce.source = "levelup";
+                    sdk.IAdSource.source = "levelup";
                 }
                 else if (flag == 1)
                 {
-                    sdk.IAdSouarce.source = "burgerLevelup";
+                    sdk.IAdSource.source = "burgerLevelup";
                 }
                 else
                 {
-                    sdk.IAdSouarce.source = "sceneUpgrade";
+                    sdk.IAdSource.source = "sceneUpgrade";
                 }
                 sdk.SendEvent(SDKStatisticsEventType.InterstAd);
             }

@@ -69,7 +69,7 @@ namespace SynoMex
 
         public RewardAdSource RAdSource { get; set; }
 
-        public InterstAdSource IAdSouarce { get; set; }
+        public InterstAdSource IAdSource { get; set; }
 
         public OfflineReward OfflineReward { get; set; }
 
@@ -134,9 +134,9 @@ namespace SynoMex
                 RAdSource = new RewardAdSource();
             }
 
-            if (IAdSouarce == null)
+            if (IAdSource == null)
             {
-                IAdSouarce = new InterstAdSource();
+                IAdSource = new InterstAdSource();
             }
 
             if (PlayerLevelupObj == null)
@@ -342,7 +342,7 @@ namespace SynoMex
 
         public Pair<string, string> GetInterstitialAdSourceParams()
         {
-            return new Pair<string, string>("active_interstitial", JsonUtility.ToJson(IAdSouarce));
+            return new Pair<string, string>("active_interstitial", JsonUtility.ToJson(IAdSource));
         }
 
         public Pair<string, string> GetRewardAdParams()
