@@ -546,7 +546,7 @@ public class ProcedureMain : ProcedureBase {
                 }
                 return false;
             }
-            //sepcial task
+            //special task
             int done = 0;
             // TaskTagType 1 counts VIP customers shown. Any other value counts super burgers
             // shown.
